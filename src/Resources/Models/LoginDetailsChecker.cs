@@ -1,0 +1,12 @@
+namespace Tracking.Resources.Models
+{
+    public class LoginDetailsChecker
+    {
+        public string UserID { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public string Password { get; set; }
+        public string Mobile { get; set; }
+        public string AddedDate { get; set; }
+    }
+}

@@ -29,12 +29,10 @@ namespace Tracking
     using Newtonsoft.Json;
     using Android.Support.V4.Content;
     using Tracking.Resources;
-    using Tracking.Resources.Helper;
     using Plugin.Permissions;
     using Plugin.Geolocator;
     using Plugin.Geolocator.Abstractions;
     using System.Threading;
-    using Tracking.Resources.Const;
     using Android.Gms.Common.Apis;
     using System.Timers;
     using Android.Graphics;

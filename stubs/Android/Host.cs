@@ -1,0 +1,286 @@
+// Stand-in for the Android system that runs an app: its process, UI thread, activity stack, resources,
+// and the device's settings and records (toasts, notifications, intents handed to other apps, a crash).
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using DiagnosticListener = System.Diagnostics.DiagnosticListener;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using System.Xml.Linq;
+using Android.App;
+using Android.Content;
+using Android.Views;
+
+namespace AndroidHost
+{
+    /// <summary>The UI thread: runs every app callback in turn, with itself as the SynchronizationContext.</summary>
+    public sealed class UiThread : SynchronizationContext
+    {
+        readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        readonly Thread thread;
+        int pending;
+        public bool Dead { get; private set; }
+
+        public UiThread()
+        {
+            thread = new Thread(Run) { IsBackground = true, Name = "main" };
+            thread.Start();
+        }
+
+        void Run()
+        {
+            SetSynchronizationContext(this);
+            foreach (var action in queue.GetConsumingEnumerable())
+            {
+                try { if (!Dead) action(); }
+                catch (Exception e) { Device.CrashWith(e); }
+                finally { Interlocked.Decrement(ref pending); }
+            }
+        }
+
+        public bool IsCurrent => Thread.CurrentThread == thread;
+        public bool Idle => pending == 0;
+
+        public void Enqueue(Action action)
+        {
+            if (Dead) return;
+            Interlocked.Increment(ref pending);
+            queue.Add(action);
+        }
+
+        public override void Post(SendOrPostCallback d, object state) => Enqueue(() => d(state));
+        public override void Send(SendOrPostCallback d, object state) => Invoke(() => d(state));
+        public override SynchronizationContext CreateCopy() => this;
+
+        /// <summary>Runs the action on the UI thread and waits for it.</summary>
+        public void Invoke(Action action)
+        {
+            if (IsCurrent) { action(); return; }
+            if (Dead) return;
+            using var done = new ManualResetEventSlim();
+            Enqueue(() => { try { action(); } finally { done.Set(); } });
+            while (!done.Wait(50)) if (Dead) return;
+        }
+
+        public void Stop()
+        {
+            Dead = true;
+            queue.CompleteAdding();
+        }
+    }
+
+    /// <summary>Counts HTTP requests in flight, from HttpClient's diagnostic events.</summary>
+    sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    {
+        public static int InFlight;
+        static HttpWatch instance;
+        public static void Start() { if (instance == null) { instance = new HttpWatch(); DiagnosticListener.AllListeners.Subscribe(instance); } }
+        public void OnNext(DiagnosticListener listener) { if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this); }
+        public void OnNext(KeyValuePair<string, object> e)
+        {
+            if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref InFlight);
+            else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref InFlight);
+        }
+        public void OnCompleted() { }
+        public void OnError(Exception error) { }
+    }
+
+    /// <summary>The device and the app's process running on it.</summary>
+    public static class Device
+    {
+        // device settings
+        public static int SdkInt = 28;
+        public static bool LocationOn = true;
+        public static bool NetworkOn = true;
+
+        // the process
+        public static UiThread Ui { get; private set; }
+        public static Assembly App { get; private set; }
+        public static Application Application { get; private set; }
+        public static readonly List<Activity> Activities = new List<Activity>();
+        public static readonly List<Dialog> Dialogs = new List<Dialog>();
+        public static readonly List<(BroadcastReceiver Receiver, IntentFilter Filter)> Receivers = new List<(BroadcastReceiver, IntentFilter)>();
+        public static bool ProcessEnded { get; private set; }
+        public static Exception Crash { get; private set; }
+
+        // what a person sees besides the screen, since it was last taken
+        public static readonly List<string> Toasts = new List<string>();
+        public static readonly List<string> Notifications = new List<string>();
+        public static readonly List<Intent> HandedOn = new List<Intent>();
+
+        public static Activity Top => Activities.LastOrDefault();
+
+        /// <summary>Starts the app's process as Android does: the [Application] class, then the launcher activity.</summary>
+        public static void StartApp(Assembly app)
+        {
+            Ui?.Stop();
+            HttpWatch.Start();
+            App = app;
+            Resources.Load(app);
+            Activities.Clear(); Dialogs.Clear(); Receivers.Clear();
+            Toasts.Clear(); Notifications.Clear(); HandedOn.Clear();
+            Gps.Reset();
+            Crash = null; ProcessEnded = false;
+            Ui = new UiThread();
+            var types = app.GetTypes();
+            var appType = types.FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
+            var launcher = types.First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            Ui.Invoke(() =>
+            {
+                Application = appType != null
+                    ? (Application)Activator.CreateInstance(appType, IntPtr.Zero, Android.Runtime.JniHandleOwnership.DoNotTransfer)
+                    : new Application();
+                Application.Context = Application;
+                Application.OnCreate();
+            });
+            Ui.Enqueue(() => Launch(new Intent(Application, launcher)));
+        }
+
+        /// <summary>The app's files folder, as Xamarin.Android lays it out: SpecialFolder.Personal is dir, ApplicationData dir/.config.</summary>
+        public static void UseDataFolder(string dir)
+        {
+            Directory.CreateDirectory(Path.Combine(dir, ".config"));
+            Environment.SetEnvironmentVariable("HOME", dir);
+            Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", dir);
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+        }
+
+        public static void EndProcess()
+        {
+            ProcessEnded = true;
+            Ui?.Stop();
+        }
+
+        public static void CrashWith(Exception e)
+        {
+            if (e is TargetInvocationException t && t.InnerException != null) e = t.InnerException;
+            Crash = e;
+            EndProcess();
+        }
+
+        /// <summary>Waits until nothing is queued on the UI thread and no request is in flight.</summary>
+        public static bool WaitIdle(TimeSpan max)
+        {
+            var until = DateTime.UtcNow + max;
+            var quietSince = DateTime.UtcNow;
+            while (DateTime.UtcNow < until)
+            {
+                if (Ui == null || Ui.Dead) return true;
+                if (!Ui.Idle || HttpWatch.InFlight > 0) quietSince = DateTime.UtcNow;
+                else if (DateTime.UtcNow - quietSince > TimeSpan.FromMilliseconds(150)) return true;
+                Thread.Sleep(10);
+            }
+            return false;
+        }
+
+        /// <summary>Creates an activity of the intent's class and brings it to the front (on the UI thread).</summary>
+        internal static void Launch(Intent intent)
+        {
+            var below = Top;
+            below?.PerformPause();
+            var activity = (Activity)Activator.CreateInstance(intent.ComponentType);
+            activity.Intent = intent;
+            Activities.Add(activity);
+            activity.PerformCreate();
+            if (!Activities.Contains(activity)) return;
+            activity.PerformStart();
+            activity.PerformResume();
+            activity.OnCreateOptionsMenu(activity.OptionsMenu);
+            if (below != null && Activities.Contains(below) && !below.IsFinishing) below.PerformStop();
+        }
+
+        /// <summary>Finishes an activity: it is destroyed and the one below comes to the front.</summary>
+        internal static void Destroy(Activity activity)
+        {
+            if (!Activities.Contains(activity)) return;
+            bool wasTop = Top == activity;
+            if (activity.State == Activity.Lifecycle.Resumed) activity.PerformPause();
+            if (activity.State != Activity.Lifecycle.Stopped) activity.PerformStop();
+            activity.PerformDestroy();
+            Activities.Remove(activity);
+            Dialogs.RemoveAll(d => d.Owner == activity);
+            if (wasTop && Top != null && Top.State == Activity.Lifecycle.Stopped)
+            {
+                Top.PerformRestart();
+                Top.PerformStart();
+                Top.PerformResume();
+            }
+        }
+
+        /// <summary>Sends an app's broadcast: to the receiver class it names, or to registered receivers whose filter matches.</summary>
+        internal static void Broadcast(Intent intent)
+        {
+            if (intent.ComponentType != null)
+            {
+                Ui.Enqueue(() => ((BroadcastReceiver)Activator.CreateInstance(intent.ComponentType, true)).OnReceive(Application, intent));
+                return;
+            }
+            foreach (var (receiver, filter) in Receivers.ToList())
+                if (filter.Actions.Contains(intent.Action)) Ui.Enqueue(() => receiver.OnReceive(Application, intent));
+        }
+
+        /// <summary>Lets time pass for the app's timers: each running System.Timers.Timer held by a live activity or service fires once per interval.</summary>
+        public static void PassTime(TimeSpan time)
+        {
+            var holders = new List<object>(Activities);
+            holders.AddRange(Services);
+            foreach (var holder in holders)
+                for (var type = holder.GetType(); type != null && type != typeof(object); type = type.BaseType)
+                    foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
+                        if (field.GetValue(holder) is System.Timers.Timer timer && timer.Enabled)
+                            for (int n = 0; n < (int)(time.TotalMilliseconds / timer.Interval); n++) Fire(timer);
+        }
+
+        static readonly MethodInfo timerCallback = typeof(System.Timers.Timer).GetMethod("MyTimerCallback", BindingFlags.Instance | BindingFlags.NonPublic);
+        static readonly FieldInfo timerCookie = typeof(System.Timers.Timer).GetField("_cookie", BindingFlags.Instance | BindingFlags.NonPublic);
+
+        /// <summary>The timer's own callback, as its thread-pool timer calls it when the interval has passed.</summary>
+        static void Fire(System.Timers.Timer timer)
+        {
+            if (timer.Enabled) timerCallback.Invoke(timer, new[] { timerCookie.GetValue(timer) });
+        }
+
+        internal static readonly List<Service> Services = new List<Service>();
+    }
+
+    /// <summary>The app's resources: Tracking.Resource's ids, the resource files and the manifest embedded in the app.</summary>
+    public static class Resources
+    {
+        static readonly Dictionary<int, (string Kind, string Name)> names = new Dictionary<int, (string, string)>();
+        static Assembly app;
+        public static XDocument Manifest { get; private set; }
+        public static readonly XNamespace AndroidNs = "http://schemas.android.com/apk/res/android";
+
+        public static void Load(Assembly assembly)
+        {
+            app = assembly;
+            names.Clear();
+            var designer = assembly.GetCustomAttribute<Android.Runtime.ResourceDesignerAttribute>();
+            var resource = assembly.GetType(designer.FullName);
+            foreach (var kind in resource.GetNestedTypes())
+                foreach (var field in kind.GetFields(BindingFlags.Public | BindingFlags.Static))
+                    names[(int)field.GetValue(null)] = (kind.Name, field.Name);
+            using var manifest = assembly.GetManifestResourceStream("AndroidManifest.xml");
+            Manifest = XDocument.Load(manifest);
+        }
+
+        public static string NameOf(int id) => names.TryGetValue(id, out var n) ? n.Name : null;
+
+        public static int IdOf(string name) => names.FirstOrDefault(p => p.Value.Kind == "Id" && p.Value.Name == name).Key;
+
+        public static XDocument Open(int id)
+        {
+            var (kind, name) = names[id];
+            string folder = kind.ToLowerInvariant();
+            var file = app.GetManifestResourceNames().First(r => r.Replace('\\', '/').StartsWith("Resources/" + folder + "/" + name + "."));
+            using var stream = app.GetManifestResourceStream(file);
+            return XDocument.Load(stream);
+        }
+
+        public static string PackageName => (string)Manifest.Root.Attribute("package");
+        public static string VersionName => (string)Manifest.Root.Attribute(AndroidNs + "versionName");
+        public static IEnumerable<string> Permissions => Manifest.Root.Elements("uses-permission").Select(e => (string)e.Attribute(AndroidNs + "name"));
+    }
+}

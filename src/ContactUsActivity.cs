@@ -168,9 +168,9 @@ namespace Tracking
             }
             else if (item == "Logout")
             {
-                // The database file lives in the app's Personal folder; its name must match the
+                // The database file lives in the app's ApplicationData folder; its name must match the
                 // one used by the code that writes the login data.
-                var f = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "cart1.db3");
+                var f = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
 
                 // Dropping the tables, instead of deleting rows, removes the stored login and
                 // tracking data and their schema, so whichever code writes them next must create

@@ -159,6 +159,7 @@ namespace Tracking
             GetUserInformation();
             SetNameOfMainLayout();
             CheckMobileLocation();
+            RegisterBroadcastReceiver();
             LocationPermission();
 
             BatteryStatusTimer = new System.Timers.Timer();
@@ -286,6 +287,7 @@ namespace Tracking
         private void HomeSubscriptionLayout_Click(object sender, EventArgs e)
         {
             UnRegisterBroadcastReceiver();
+            StartActivity(new Intent(this, typeof(SubscriptionActivity)));
         }
         private void clearCashe()
         {

@@ -73,7 +73,7 @@ namespace Tracking
             
 
             SelfTrackingMGR = (MapFragment)FragmentManager.FindFragmentById(Resource.Id.MYMAP);
-            string dpPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "cart1.db3");
+            string dpPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
             var Conn = new SQLiteConnection(dpPath);
             // CreateTable makes the table if it does not exist, so GetLocationData can query it on
             // first run.
@@ -99,6 +99,7 @@ namespace Tracking
         {
             RunOnUiThread(() =>
             {
+                GetLocationData();
             });
         }
         /// <summary>
@@ -109,7 +110,7 @@ namespace Tracking
         {
             // The list is cleared first so points are not duplicated across refreshes.
             CurrentUserPosition.Clear();
-            string dpPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "cart1.db3");
+            string dpPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
             var Conn = new SQLiteConnection(dpPath);
             
             var table = Conn.Table<LocationModels>();
@@ -330,7 +331,7 @@ namespace Tracking
                 Mio.SetChecked(!Mio.IsChecked);
 
                 drawerLayout.CloseDrawers();
-                string dpPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "cart1.db3");
+                string dpPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
                 var handle1 = new SQLiteConnection(dpPath);
                 // Dropping a table that is already gone raises an SQLite error, so a second drop
                 // of the same table fails.

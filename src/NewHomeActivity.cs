@@ -478,7 +478,7 @@ namespace Tracking
 
                 // Delete Login Credential
                 FinishAffinity();
-                string DBPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "cart1.db3");
+                string DBPath = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
                 var db = new SQLite.SQLiteConnection(DBPath, true);
                 db.DropTable<LoginModels>();
                 db.DropTable<LoginModels>();

@@ -444,7 +444,7 @@ namespace Tracking
                     WeAreTrackingTimer.Dispose();
                     menuItem.SetChecked(!menuItem.IsChecked);
                     drawerLayout.CloseDrawers();
-                    string dp_path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "cart1.db3");
+                    string dp_path = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "cart1.db3");
                     var db1 = new SQLiteConnection(dp_path, true);
                     db1.DropTable<LoginModels>();
                     db1.DropTable<LoginModels>();

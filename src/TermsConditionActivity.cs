@@ -165,7 +165,7 @@ namespace Tracking
             {
                 // Logout deletes the stored login and tracking tables from the local database
                 // file. Later code must recreate them before reading.
-                var db_File0001 = Path.Combine(global::System.Environment.GetFolderPath(global::System.Environment.SpecialFolder.Personal), "cart1.db3");
+                var db_File0001 = Path.Combine(global::System.Environment.GetFolderPath(global::System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
                 // The true argument makes SQLite-net store DateTime values as ticks. It must match
                 // every other connection to this file.
                 SQLiteConnection conn0001 = new SQLiteConnection(db_File0001, true);

@@ -607,6 +607,7 @@ namespace Tracking
         {
             try
             {
+                mpolylineoption = new PolylineOptions();
                 if (CurrentUserPosition.Count > 0)
                 {
                     foreach (var c in CurrentUserPosition)
@@ -714,7 +715,7 @@ namespace Tracking
                     UpdatedCurrentUserPosition.Clear();
                     UpdateUserLocationDetailsTimer.Stop();
                     this.FinishAffinity();
-                    string dpPath1 = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal), "cart1.db3");
+                    string dpPath1 = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
                     var dba1 = new SQLiteConnection(dpPath1, true);
                     dba1.DeleteAll<NewLatLngs>();
                     dba1.DeleteAll<LoginModels>();

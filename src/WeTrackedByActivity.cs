@@ -340,7 +340,7 @@ namespace Tracking
                 menuItem.SetChecked(!menuItem.IsChecked);
                 drawerLayout.CloseDrawers();
                 FinishAffinity();
-                var folderPath3 = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+                var folderPath3 = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
                 var path3 = System.IO.Path.Combine(folderPath3, "cart1.db3");
                 var conn = new SQLiteConnection(path3, true);
                 conn.DropTable<LoginModels>();

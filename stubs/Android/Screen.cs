@@ -66,7 +66,8 @@ namespace AndroidHost
             NavigationView navigation = null;
             var item = Look(() =>
             {
-                navigation = Device.Top?.ContentView?.Descendants().OfType<NavigationView>().FirstOrDefault() ?? throw new ArgumentException("no drawer here");
+                var drawer = Device.Top?.ContentView?.Descendants().OfType<DrawerLayout>().FirstOrDefault(d => d.IsOpen) ?? throw new ArgumentException("no drawer open (up opens it)");
+                navigation = drawer.Descendants().OfType<NavigationView>().First();
                 return navigation.Menu.Items.FirstOrDefault(i => i.Title == title) ?? throw new ArgumentException("no menu item " + title);
             });
             Do(() => navigation.Select(item));

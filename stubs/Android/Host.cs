@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
-using DiagnosticListener = System.Diagnostics.DiagnosticListener;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -43,6 +42,12 @@ namespace AndroidHost
         public bool IsCurrent => Thread.CurrentThread == thread;
         public bool Idle => pending == 0;
 
+        /// <summary>The app's async methods begun on this thread and not yet ended (each awaits a request or a location).</summary>
+        public int Operations => operations;
+        int operations;
+        public override void OperationStarted() => Interlocked.Increment(ref operations);
+        public override void OperationCompleted() => Interlocked.Decrement(ref operations);
+
         public void Enqueue(Action action)
         {
             if (Dead) return;
@@ -69,22 +74,6 @@ namespace AndroidHost
             Dead = true;
             queue.CompleteAdding();
         }
-    }
-
-    /// <summary>Counts HTTP requests in flight, from HttpClient's diagnostic events.</summary>
-    sealed class HttpWatch : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
-    {
-        public static int InFlight;
-        static HttpWatch instance;
-        public static void Start() { if (instance == null) { instance = new HttpWatch(); DiagnosticListener.AllListeners.Subscribe(instance); } }
-        public void OnNext(DiagnosticListener listener) { if (listener.Name == "HttpHandlerDiagnosticListener") listener.Subscribe(this); }
-        public void OnNext(KeyValuePair<string, object> e)
-        {
-            if (e.Key == "System.Net.Http.HttpRequestOut.Start") Interlocked.Increment(ref InFlight);
-            else if (e.Key == "System.Net.Http.HttpRequestOut.Stop") Interlocked.Decrement(ref InFlight);
-        }
-        public void OnCompleted() { }
-        public void OnError(Exception error) { }
     }
 
     /// <summary>The device and the app's process running on it.</summary>
@@ -116,7 +105,6 @@ namespace AndroidHost
         public static void StartApp(Assembly app)
         {
             Ui?.Stop();
-            HttpWatch.Start();
             App = app;
             Resources.Load(app);
             Activities.Clear(); Dialogs.Clear(); Receivers.Clear();
@@ -160,7 +148,7 @@ namespace AndroidHost
             EndProcess();
         }
 
-        /// <summary>Waits until nothing is queued on the UI thread and no request is in flight.</summary>
+        /// <summary>Waits until nothing is queued on the UI thread and no request is in flight (no async method of the app awaits anything but a location).</summary>
         public static bool WaitIdle(TimeSpan max)
         {
             var until = DateTime.UtcNow + max;
@@ -168,7 +156,8 @@ namespace AndroidHost
             while (DateTime.UtcNow < until)
             {
                 if (Ui == null || Ui.Dead) return true;
-                if (!Ui.Idle || HttpWatch.InFlight > 0) quietSince = DateTime.UtcNow;
+                bool awaitingRequest = Ui.Operations > Gps.Geolocator.Waiting;
+                if (!Ui.Idle || awaitingRequest) quietSince = DateTime.UtcNow;
                 else if (DateTime.UtcNow - quietSince > TimeSpan.FromMilliseconds(150)) return true;
                 Thread.Sleep(10);
             }

@@ -171,6 +171,7 @@ namespace Plugin.Geolocator
     public class Geolocator : IGeolocator
     {
         readonly List<TaskCompletionSource<Position>> waiting = new List<TaskCompletionSource<Position>>();
+        internal int Waiting { get { lock (waiting) return waiting.Count(w => !w.Task.IsCompleted); } }
         public double DesiredAccuracy { get; set; }
         public bool IsListening { get; private set; }
         public event EventHandler<PositionEventArgs> PositionChanged;

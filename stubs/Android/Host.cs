@@ -101,8 +101,8 @@ namespace AndroidHost
 
         public static Activity Top => Activities.LastOrDefault();
 
-        /// <summary>Starts the app's process as Android does: the [Application] class, then the launcher activity.</summary>
-        public static void StartApp(Assembly app)
+        /// <summary>Starts the app's process as Android does: the [Application] class, then the launcher activity (or the one asked for).</summary>
+        public static void StartApp(Assembly app, Type activity = null)
         {
             Ui?.Stop();
             App = app;
@@ -114,7 +114,7 @@ namespace AndroidHost
             Ui = new UiThread();
             var types = app.GetTypes();
             var appType = types.FirstOrDefault(t => t.GetCustomAttribute<ApplicationAttribute>() != null);
-            var launcher = types.First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+            var launcher = activity ?? types.First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
             Ui.Invoke(() =>
             {
                 Application = appType != null
@@ -190,7 +190,7 @@ namespace AndroidHost
             activity.PerformDestroy();
             Activities.Remove(activity);
             Dialogs.RemoveAll(d => d.Owner == activity);
-            if (wasTop && Top != null && Top.State == Activity.Lifecycle.Stopped)
+            if (wasTop && Top != null && Top.State == Activity.Lifecycle.Stopped && !Top.IsFinishing)
             {
                 Top.PerformRestart();
                 Top.PerformStart();

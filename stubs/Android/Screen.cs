@@ -80,12 +80,13 @@ namespace AndroidHost
             else Device.Top?.OnBackPressed();
         });
 
-        /// <summary>As `am start`: the app's activity of that class comes to the front.</summary>
+        /// <summary>As `am start`: the app's activity of that class comes to the front, in a new process if the app's has ended.</summary>
         public static void Start(string activityClass)
         {
             var type = Device.App.GetTypes().FirstOrDefault(t => t.Name == activityClass && typeof(Activity).IsAssignableFrom(t))
                 ?? throw new ArgumentException("no activity " + activityClass);
-            Do(() => Device.Application.StartActivity(new Intent(Device.Application, type)));
+            if (Device.ProcessEnded) Device.StartApp(Device.App, type);
+            else Do(() => Device.Application.StartActivity(new Intent(Device.Application, type)));
         }
 
         /// <summary>What a person sees now, and what was shown since the last look.</summary>

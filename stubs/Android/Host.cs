@@ -126,10 +126,13 @@ namespace AndroidHost
             Ui.Enqueue(() => Launch(new Intent(Application, launcher)));
         }
 
-        /// <summary>The app's files folder, as Xamarin.Android lays it out: SpecialFolder.Personal is dir, ApplicationData dir/.config.</summary>
+        /// <summary>The app's files folder, as Xamarin.Android lays it out: SpecialFolder.Personal is dir, ApplicationData dir/.config,
+        /// and the temp path (which the app may empty) its own cache folder dir/cache.</summary>
         public static void UseDataFolder(string dir)
         {
             Directory.CreateDirectory(Path.Combine(dir, ".config"));
+            Directory.CreateDirectory(Path.Combine(dir, "cache"));
+            Environment.SetEnvironmentVariable("TMPDIR", Path.Combine(dir, "cache"));
             Environment.SetEnvironmentVariable("HOME", dir);
             Environment.SetEnvironmentVariable("XDG_DOCUMENTS_DIR", dir);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);

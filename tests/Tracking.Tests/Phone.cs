@@ -11,7 +11,8 @@ namespace Tracking.Tests
     public sealed class Phone : IDisposable
     {
         public readonly WebApiServer Server = WebApiServer.Start("http://127.0.0.1:0");
-        public readonly string Data = Path.Combine(Path.GetTempPath(), "tracking-test-" + Guid.NewGuid().ToString("N"));
+        static readonly string HostTemp = Path.GetTempPath();
+        public readonly string Data = Path.Combine(HostTemp, "tracking-test-" + Guid.NewGuid().ToString("N"));
 
         public Phone(int sdk = 28)
         {

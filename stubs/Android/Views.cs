@@ -213,7 +213,14 @@ namespace Android.Widget
 
     public class TextView : View
     {
-        public string Text { get; set; } = "";
+        string text = "";
+
+        /// <summary>A change of the text clears the error, as Android's editor does.</summary>
+        public string Text
+        {
+            get => text;
+            set { if (value != text) Error = null; text = value; }
+        }
         public string Hint { get; set; }
         public string Error { get; set; }
         public Color TextColor { get; private set; }

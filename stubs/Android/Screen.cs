@@ -17,17 +17,24 @@ namespace AndroidHost
 {
     public static class Screen
     {
-        public static Dialog OpenDialog => Device.Dialogs.LastOrDefault();
+        /// <summary>The dialog shown over the activity in front.</summary>
+        public static Dialog OpenDialog => Device.Dialogs.LastOrDefault(d => d.Owner == Device.Top);
 
         /// <summary>The view with that id on the open dialog if there is one, else on the screen.</summary>
-        public static T Find<T>(string id) where T : View
+        public static T Find<T>(string id) where T : View => Find<T>(id, OpenDialog?.View ?? Device.Top?.ContentView);
+
+        static T Find<T>(string id, View root) where T : View
         {
             int resId = Resources.IdOf(id);
-            var root = OpenDialog?.View ?? Device.Top?.ContentView;
             return resId == 0 ? null : root?.FindViewById<T>(resId);
         }
 
-        static T Need<T>(string id) where T : View => Find<T>(id) ?? throw new ArgumentException("no " + typeof(T).Name + " " + id + " here");
+        /// <summary>What a finger can reach: an open dialog covers the screen.</summary>
+        static T Need<T>(string id) where T : View
+        {
+            var dialog = OpenDialog;
+            return Find<T>(id, dialog != null ? dialog.View : Device.Top?.ContentView) ?? throw new ArgumentException("no " + typeof(T).Name + " " + id + " here");
+        }
 
         static void Do(Action action) => Device.Ui.Invoke(action);
 

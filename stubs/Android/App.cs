@@ -117,8 +117,6 @@ namespace Android.Content
         void OnServiceDisconnected(ComponentName name);
     }
 
-    public interface IDialogInterface { }
-
     public class DialogClickEventArgs : EventArgs
     {
         public DialogClickEventArgs(int which) { Which = which; }
@@ -376,7 +374,6 @@ namespace Android.App
     public class Fragment : Java.Lang.Object
     {
         public int Id { get; internal set; }
-        public View View { get; internal set; }
     }
 
     public class FragmentManager : Java.Lang.Object
@@ -388,7 +385,7 @@ namespace Android.App
     }
 
     /// <summary>A window over an activity, shown from Show to Hide or Dismiss.</summary>
-    public class Dialog : Java.Lang.Object, IDialogInterface
+    public class Dialog : Java.Lang.Object
     {
         internal Dialog(Context context) { Owner = context as Activity; }
         public Activity Owner { get; }

@@ -25,7 +25,6 @@ namespace Android.Graphics
         public Color(int argb) { Argb = argb; }
         public int Argb { get; }
         public static Color Red => new Color(unchecked((int)0xffff0000));
-        public static Color Black => new Color(unchecked((int)0xff000000));
     }
 }
 

@@ -160,7 +160,7 @@ namespace Tracking
             }
             else if (item == "Terms-Conditions")
             {
-                Intent intent = new Intent(this, typeof(ContactUsActivity));
+                Intent intent = new Intent(this, typeof(TermsConditionActivity));
                 StartActivity(intent);
             }
             else if (item == "About Us")

@@ -63,7 +63,7 @@ namespace Tracking.Tests
         [InlineData("WeTrackedByActivity", "Who Tracked Me>=|Whom To Track>NewWeAreTrackingActivity|My Location>WeAreTrackingActivity|Home>HomePageActivity|Contact Us>ContactUsActivity|Terms-Conditions>TermsConditionActivity")]
         [InlineData("NewHomeActivity", "Who Tracked Me>WeTrackedByActivity|Whom To Track>NewWeAreTrackingActivity|My Location>WeAreTrackingActivity|Home>HomePageActivity|Contact Us>ContactUsActivity|Terms-Conditions>TermsConditionActivity")]
         [InlineData("WeAreTrackingActivity", "My Location>=|Who Tracked Me>WeTrackedByActivity|Whom To Track>NewWeAreTrackingActivity|Home>HomePageActivity|Contact Us>ContactUsActivity|Terms-Conditions>TermsConditionActivity")]
-        [InlineData("ContactUsActivity", "Contact Us>=|Who Tracked Me>WeTrackedByActivity|Whom To Track>NewWeAreTrackingActivity|My Location>WeAreTrackingActivity|Home>HomePageActivity|Terms-Conditions>ContactUsActivity")]
+        [InlineData("ContactUsActivity", "Contact Us>=|Who Tracked Me>WeTrackedByActivity|Whom To Track>NewWeAreTrackingActivity|My Location>WeAreTrackingActivity|Home>HomePageActivity|Terms-Conditions>TermsConditionActivity")]
         [InlineData("TermsConditionActivity", "Terms-Conditions>=|Who Tracked Me>WeTrackedByActivity|Whom To Track>NewWeAreTrackingActivity|My Location>WeAreTrackingActivity|Home>HomePageActivity|Contact Us>ContactUsActivity")]
         [InlineData("MapActivity", "Rate App>=|Home>HomePageActivity|Who Tracked Me>HomePageActivity|My Tracking Mobile>HomePageActivity|Subscription>HomePageActivity|About Us>HomePageActivity")]
         public void DrawerHoldsTheScreensMenuAndEachItemGoesWhereItsCodeSays(string screen, string moves)
@@ -172,9 +172,11 @@ namespace Tracking.Tests
         }
 
         [Fact]
-        public void SubscriptionTileOpensTheSubscriptionScreen()
+        public void SubscriptionTileOpensTheSubscriptionScreenEachTime()
         {
             using var phone = SignedUp().Tap("HomeSubscriptionLayout");
+            Assert.Equal("SubscriptionActivity", phone.Top);
+            phone.Back().Tap("HomeSubscriptionLayout");
             Assert.Equal("SubscriptionActivity", phone.Top);
         }
 

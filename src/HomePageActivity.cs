@@ -170,13 +170,13 @@ namespace Tracking
 
         private async Task StartListening()
         {
+            CrossGeolocator.Current.PositionChanged += PositionChanged;
+            CrossGeolocator.Current.PositionError += PositionError;
+
             if (CrossGeolocator.Current.IsListening)
                 return;
 
             await CrossGeolocator.Current.StartListeningAsync(TimeSpan.FromSeconds(25), 10, true, null);
-
-            CrossGeolocator.Current.PositionChanged += PositionChanged;
-            CrossGeolocator.Current.PositionError += PositionError;
         }
         private void PositionChanged(object sender, PositionEventArgs e)
         {
@@ -771,7 +771,11 @@ namespace Tracking
         }
         private void UnRegisterBroadcastReceiver()
         {
-            UnregisterReceiver(_receiver);
+            if (_receiver != null)
+            {
+                UnregisterReceiver(_receiver);
+                _receiver = null;
+            }
         }
         [BroadcastReceiver]
         internal class GPSServiceReciever : BroadcastReceiver

@@ -25,6 +25,12 @@ namespace Tracking.Tests
             var stored = Assert.Single(Locations(phone));
             Assert.Equal(UserId(phone, "9000000001"), stored.UserID);
             Assert.Equal((Lat1, Lng1), (stored.Latitude, stored.Longitude));
+
+            // Whom To Track's Back starts a new Home, which listens to the geolocator already started.
+            phone.Tap("HomeWeAreTrackedByLayout").Back().Gps(Lat2, Lng2).Wait(25);
+            Assert.Equal("HomePageActivity", phone.Top);
+            stored = Locations(phone).Last();
+            Assert.Equal((Lat2, Lng2), (stored.Latitude, stored.Longitude));
         }
 
         [Fact]

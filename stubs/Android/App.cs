@@ -202,13 +202,12 @@ namespace Android.Content
         public Android.Net.Uri Data { get; }
         public string Type { get; private set; }
         public ActivityFlags Flags { get; private set; }
-        public List<string> Categories { get; } = new List<string>();
         public Dictionary<string, object> Extras { get; } = new Dictionary<string, object>();
 
         public Intent SetAction(string action) { Action = action; return this; }
         public Intent SetType(string type) { Type = type; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
-        public Intent AddCategory(string category) { Categories.Add(category); return this; }
+        public Intent AddCategory(string category) => this;
         public Intent PutExtra(string name, string value) { Extras[name] = value; return this; }
         public Intent PutExtra(string name, int value) { Extras[name] = value; return this; }
         public string GetStringExtra(string name) => Extras.TryGetValue(name, out var v) ? v as string : null;
@@ -224,8 +223,7 @@ namespace Android.Content
     {
         public IntentFilter(string action) { Actions.Add(action); }
         public List<string> Actions { get; } = new List<string>();
-        public List<string> Categories { get; } = new List<string>();
-        public void AddCategory(string category) => Categories.Add(category);
+        public void AddCategory(string category) { }
     }
 
     public abstract class BroadcastReceiver : Java.Lang.Object
@@ -439,7 +437,6 @@ namespace Android.App
     {
         public string Title { get; internal set; }
         public string Text { get; internal set; }
-        public string Info { get; internal set; }
     }
 
     public class NotificationManager : Java.Lang.Object

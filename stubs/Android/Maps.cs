@@ -24,8 +24,7 @@ namespace Android.Gms.Maps.Model
     {
         internal string Title, Snippet;
         internal LatLng Position;
-        internal bool IsDraggable;
-        public MarkerOptions Draggable(bool draggable) { IsDraggable = draggable; return this; }
+        public MarkerOptions Draggable(bool draggable) => this;
         public MarkerOptions SetTitle(string title) { Title = title; return this; }
         public MarkerOptions SetSnippet(string snippet) { Snippet = snippet; return this; }
         public MarkerOptions SetPosition(LatLng position) { Position = position; return this; }

@@ -79,7 +79,7 @@ namespace Android.Support.V7.App
             public Builder SetDefaults(int defaults) => this;
             public Builder SetContentTitle(string title) { notification.Title = title; return this; }
             public Builder SetContentText(string text) { notification.Text = text; return this; }
-            public Builder SetContentInfo(string info) { notification.Info = info; return this; }
+            public Builder SetContentInfo(string info) => this;
             public Notification Build() => notification;
         }
     }

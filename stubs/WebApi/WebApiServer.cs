@@ -20,15 +20,12 @@ namespace WebApi
         };
 
         private readonly WebApplication app;
-        private bool stopped;
 
         /// <summary>What the server holds. Lock it while reading it if the app may be sending requests.</summary>
         public WebApiStore Store { get; } = new WebApiStore();
 
         /// <summary>The address the server listens on, with the real port when port 0 was asked for.</summary>
         public Uri BaseAddress { get; }
-
-        public int Port => BaseAddress.Port;
 
         /// <summary>Starts the server on url, e.g. "http://127.0.0.1:0" (a free port) or "http://127.0.0.1:5080".</summary>
         public static WebApiServer Start(string url) => new WebApiServer(url);
@@ -53,16 +50,11 @@ namespace WebApi
         /// <summary>Blocks until the process is asked to stop (Ctrl+C, SIGTERM).</summary>
         public void WaitForShutdown() => app.WaitForShutdown();
 
-        public void Stop()
+        public void Dispose()
         {
-            if (stopped)
-                return;
-            stopped = true;
             app.StopAsync().GetAwaiter().GetResult();
             app.DisposeAsync().AsTask().GetAwaiter().GetResult();
         }
-
-        public void Dispose() => Stop();
 
         /// <summary>The answer's body for a query, or null when the query is not one the web API knows.</summary>
         public string Answer(Query q)

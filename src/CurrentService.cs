@@ -71,6 +71,7 @@ namespace Tracking
         public override void OnDestroy()
         {
             base.OnDestroy();
+            _locationManager.RemoveUpdates(this);
         }
 
         public void StartLocationUpdates()
@@ -81,6 +82,9 @@ namespace Tracking
             locationCriteria.PowerRequirement = Power.Low;
 
             var locationProvider = _locationManager.GetBestProvider(locationCriteria, true);
+            // With every provider off there is none to listen to.
+            if (locationProvider == null)
+                return;
             /* 
              why? https://developer.xamarin.com/api/member/Android.Locations.LocationManager.RequestLocationUpdates/p/System.String/Android.Locations.Criteria/System.TimeSpan/System.Single/Android.Locations.ILocationListener/
              The timeSpan parameter is a minimum bound for the time between location updates, and the distance parameter is a minimum bound for how often onLocationChanged will be called.
@@ -108,8 +112,8 @@ namespace Tracking
                 }
                 //-- For GeoCoder
                 Geocoder geoCoder = new Geocoder(this);
-                // A geocoder failure or a missing source address throws into the catch below,
-                // which only sets the fallback text; no broadcast is sent.
+                // A geocoder failure throws into the catch below, which only sets the fallback
+                // text; no broadcast is sent.
                 IList<Address> addresses = geoCoder.GetFromLocation(_currentLocation.Latitude, _currentLocation.Longitude, 1);
                 Address address = addresses.FirstOrDefault();
                 if (address != null)
@@ -131,8 +135,8 @@ namespace Tracking
                 //=== First Address
                 IList<Address> sourceaddresses = geoCoder.GetFromLocationName(_sourceAddress, 1);
                 Address sourceaddress = sourceaddresses.FirstOrDefault();
-                NewLatLng _storeTravelledLoc = new NewLatLng(sourceaddress.Latitude, sourceaddress.Longitude);
-                NewLatLng _storeTravelledLocs = new NewLatLng(address.Latitude, address.Longitude);
+                NewLatLng _storeTravelledLoc = sourceaddress == null ? null : new NewLatLng(sourceaddress.Latitude, sourceaddress.Longitude);
+                NewLatLng _storeTravelledLocs = address == null ? null : new NewLatLng(address.Latitude, address.Longitude);
 
                 Intent intent = new Intent(this, typeof(WeAreTrackingActivity.GPSServiceRecievers));
                 intent.SetAction(WeAreTrackingActivity.GPSServiceRecievers.LOCATION_UPDATED);

@@ -77,6 +77,7 @@ namespace Tracking
         public override void OnDestroy()
         {
             base.OnDestroy();
+            _locationManager.RemoveUpdates(this);
         }
 
 
@@ -90,12 +91,15 @@ namespace Tracking
             locationCriteria.Accuracy = Accuracy.Coarse;
             locationCriteria.PowerRequirement = Power.Low;
 
-            var locationProvider = _locationManager.GetBestProvider(locationCriteria, true);
+            _locationProvider = _locationManager.GetBestProvider(locationCriteria, true);
+            // With every provider off there is none to listen to.
+            if (_locationProvider == null)
+                return;
                 /* 
                  why? https://developer.xamarin.com/api/member/Android.Locations.LocationManager.RequestLocationUpdates/p/System.String/Android.Locations.Criteria/System.TimeSpan/System.Single/Android.Locations.ILocationListener/
                 The timeSpan parameter is a minimum bound for the time between location updates, and the distance parameter is a minimum bound for how often onLocationChanged will be called.
                 */
-                _locationManager.RequestLocationUpdates(locationProvider, 17000, 10, this);
+                _locationManager.RequestLocationUpdates(_locationProvider, 17000, 10, this);
         }
 
 
@@ -140,8 +144,8 @@ namespace Tracking
                         //=== First Address
                         IList<Address> sourceaddresses = geoCoder.GetFromLocationName(_sourceAddress, 1);
                         Address sourceaddress = sourceaddresses.FirstOrDefault();
-                        NewLatLng _storeTravelledLoc = new NewLatLng(sourceaddress.Latitude, sourceaddress.Longitude);
-                        NewLatLng _storeTravelledLocs = new NewLatLng(address.Latitude, address.Longitude);
+                        NewLatLng _storeTravelledLoc = sourceaddress == null ? null : new NewLatLng(sourceaddress.Latitude, sourceaddress.Longitude);
+                        NewLatLng _storeTravelledLocs = address == null ? null : new NewLatLng(address.Latitude, address.Longitude);
 
                         Intent intent = new Intent(this, typeof(HomePageActivity.GPSServiceReciever));
                         intent.SetAction(HomePageActivity.GPSServiceReciever.LOCATION_UPDATED);
@@ -149,8 +153,6 @@ namespace Tracking
                         intent.PutExtra("Latitude", _latitude);
                         intent.PutExtra("Longitude", _longitude);
                         intent.PutExtra("Address", _address);
-                        // _locationProvider is never assigned in this class, so this extra is
-                        // always null.
                         intent.PutExtra("Provider", _locationProvider);
                         SendBroadcast(intent);
                     }

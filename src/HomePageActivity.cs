@@ -98,7 +98,7 @@ namespace Tracking
 
             //Table Create
             string dbPath1 = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
-            var db1 = new SQLiteConnection(dbPath1);
+            using var db1 = new SQLiteConnection(dbPath1);
             var t1 = db1.CreateTable<MobileTrackingModels>();
             var t2 = db1.CreateTable<MainLayoutModels>();
             var t3 = db1.CreateTable<NewLatLngs>();
@@ -377,28 +377,35 @@ namespace Tracking
         {
             loading.Visibility = ViewStates.Visible;
             mainLayoutData.Clear();
-            string url = "http://www.locator-service.example/webapi.aspx?HomePageText=1&Userid=3";
-            HttpClient client = new HttpClient();
-            HttpResponseMessage response = await client.GetAsync(url);
-            if (response.IsSuccessStatusCode)
+            try
             {
-                string result = response.Content.ReadAsStringAsync().Result;
-                if (result != null)
+                string url = "http://www.locator-service.example/webapi.aspx?HomePageText=1&Userid=3";
+                HttpClient client = new HttpClient();
+                HttpResponseMessage response = await client.GetAsync(url);
+                if (response.IsSuccessStatusCode)
                 {
-                    var MainLayoutData = JsonConvert.DeserializeObject<List<MainLayoutViewModel>>(result);
-                    for (int i = 0; i < MainLayoutData.Count; i++)
+                    string result = response.Content.ReadAsStringAsync().Result;
+                    if (result != null)
                     {
-                        MainLayoutModels MainLayoutData1 = new MainLayoutModels()
+                        var MainLayoutData = JsonConvert.DeserializeObject<List<MainLayoutViewModel>>(result);
+                        for (int i = 0; i < MainLayoutData.Count; i++)
                         {
-                            ID = rcnt,
-                            Title = MainLayoutData[i].Title,
-                            desc = MainLayoutData[i].desc
-                        };
-                        mainLayoutData.Add(MainLayoutData1);
-                        rcnt++;
+                            MainLayoutModels MainLayoutData1 = new MainLayoutModels()
+                            {
+                                ID = rcnt,
+                                Title = MainLayoutData[i].Title,
+                                desc = MainLayoutData[i].desc
+                            };
+                            mainLayoutData.Add(MainLayoutData1);
+                            rcnt++;
+                        }
+                        MainLayoutNameSet();
                     }
-                    MainLayoutNameSet();
                 }
+            }
+            catch (System.Exception ex)
+            {
+
             }
         }
         private async void HomeCurrentLocationLayout_Click(object sender, EventArgs e)
@@ -451,7 +458,7 @@ namespace Tracking
         private void GetUserInformation()
         {
             string dbPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
-            var db = new SQLiteConnection(dbPath);
+            using var db = new SQLiteConnection(dbPath);
             TableQuery<LoginModels> table = db.Table<LoginModels>();
             List<LoginModels> pPlayers = table.Select(values => new LoginModels
             {
@@ -495,21 +502,28 @@ namespace Tracking
         }
         private async void RegularCheckNotification()
         {
-            string url = "http://www.locator-service.example/webapi.aspx?NotificationCnt=1&UserID=" + UniqueID + "";
-            HttpClient client = new HttpClient();
-            HttpResponseMessage response = await client.GetAsync(url);
-            if (response.IsSuccessStatusCode)
+            try
             {
-                string result = response.Content.ReadAsStringAsync().Result;
-                if (result != "0")
+                string url = "http://www.locator-service.example/webapi.aspx?NotificationCnt=1&UserID=" + UniqueID + "";
+                HttpClient client = new HttpClient();
+                HttpResponseMessage response = await client.GetAsync(url);
+                if (response.IsSuccessStatusCode)
                 {
-                    btnNotification.Text = result.ToString();
-                    btnNotification.SetBackgroundResource(Resource.Drawable.notifybg);
-                    btnNotification.SetTextColor(Android.Graphics.Color.Red);
-                    btnNotification.Visibility = ViewStates.Visible;
-                    PlayNotificationSound();
-                    btnNotification.Enabled = true;
+                    string result = response.Content.ReadAsStringAsync().Result;
+                    if (result != "0")
+                    {
+                        btnNotification.Text = result.ToString();
+                        btnNotification.SetBackgroundResource(Resource.Drawable.notifybg);
+                        btnNotification.SetTextColor(Android.Graphics.Color.Red);
+                        btnNotification.Visibility = ViewStates.Visible;
+                        PlayNotificationSound();
+                        btnNotification.Enabled = true;
+                    }
                 }
+            }
+            catch (System.Exception ex)
+            {
+
             }
         }
         private void CheckMobileLocation()
@@ -561,7 +575,7 @@ namespace Tracking
         private void PlayNotificationSound()
         {
             var builder = new Android.Support.V7.App.NotificationCompat.Builder(this);
-            builder.SetDefaults((int)NotificationDefaults.All).SetContentTitle("Request").SetContentText("Are You accept Request.").SetContentInfo("Tracking");
+            builder.SetDefaults((int)NotificationDefaults.All).SetContentTitle("Request").SetContentText("Are You accept Request.").SetContentInfo("Tracking").SetSmallIcon(Resource.Drawable.notifybg);
 
             var notificationManager = (Android.App.NotificationManager)GetSystemService(Android.Content.Context.NotificationService);
 
@@ -573,7 +587,7 @@ namespace Tracking
             {
                 if (TrackingStatus)
                 {
-                    string dtTest = "http://locator-service.example/webapi.aspx?AddLocation=L&UserID=" + UniqueID + "&Lat=" + Current_latitude + "&Lng=" + Current_longitude + "&datetime=" + DateTime.Now.ToString("yyyyMMddHHmmss") + "&Address=" + currentAddress;
+                    string dtTest = "http://locator-service.example/webapi.aspx?AddLocation=L&UserID=" + UniqueID + "&Lat=" + Current_latitude + "&Lng=" + Current_longitude + "&datetime=" + DateTime.Now.ToString("yyyyMMddHHmmss") + "&Address=" + System.Uri.EscapeDataString(currentAddress ?? "");
                     HttpClient pClient = new HttpClient();
                     HttpResponseMessage pResponse = await pClient.GetAsync(dtTest);
 
@@ -716,6 +730,7 @@ namespace Tracking
         protected override void OnRestart()
         {
             base.OnRestart();
+            BatteryStatusTimer.Start();
         }
         protected override void OnStart()
         {
@@ -728,6 +743,11 @@ namespace Tracking
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            BatteryStatusTimer.Stop();
+            if (_gpsServiceConnection != null)
+            {
+                UnbindService(_gpsServiceConnection);
+            }
         }
         public class MainLayoutViewModel
         {
@@ -818,7 +838,7 @@ namespace Tracking
         private async void checkSavedRecord()
         {
             string dbPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
-            var db = new SQLiteConnection(dbPath);
+            using var db = new SQLiteConnection(dbPath);
             TableQuery<NewLatLngs> table = db.Table<NewLatLngs>();
             List<NewLatLngs> pPlayers = table.Select(values => new NewLatLngs
             {
@@ -831,34 +851,41 @@ namespace Tracking
             }).ToList();
             if (pPlayers.Count > 0)
             {
-                foreach (var item in pPlayers)
+                try
                 {
-                    NewLatLngs p = new NewLatLngs()
+                    foreach (var item in pPlayers)
                     {
-                        ID = item.ID,
-                        Longitude = item.Longitude,
-                        Latitude = item.Latitude,
-                        Address = item.Address,
-                        DateTime = item.DateTime
-                    };
-                    string dtTest = "http://locator-service.example/webapi.aspx?AddLocation=L&UserID=" + UniqueID + "&Lat=" + item.Latitude + "&Lng=" + item.Longitude + "&datetime=" + item.DateTime + "&Address=" + item.Address + "";
-                    HttpClient pClient = new HttpClient();
-                    HttpResponseMessage pResponse = await pClient.GetAsync(dtTest);
+                        NewLatLngs p = new NewLatLngs()
+                        {
+                            ID = item.ID,
+                            Longitude = item.Longitude,
+                            Latitude = item.Latitude,
+                            Address = item.Address,
+                            DateTime = item.DateTime
+                        };
+                        string dtTest = "http://locator-service.example/webapi.aspx?AddLocation=L&UserID=" + UniqueID + "&Lat=" + item.Latitude + "&Lng=" + item.Longitude + "&datetime=" + item.DateTime + "&Address=" + System.Uri.EscapeDataString(item.Address ?? "") + "";
+                        HttpClient pClient = new HttpClient();
+                        HttpResponseMessage pResponse = await pClient.GetAsync(dtTest);
 
-                    if (pResponse.IsSuccessStatusCode)
-                    {
-                        Toast.MakeText(this, "0", ToastLength.Short).Show();
+                        if (pResponse.IsSuccessStatusCode)
+                        {
+                            db.Delete(p);
+                            Toast.MakeText(this, "0", ToastLength.Short).Show();
+                        }
                     }
                 }
-                db.DeleteAll<NewLatLngs>();
-                recordAvailable = false;
+                catch (System.Exception ex)
+                {
+
+                }
+                recordAvailable = db.Table<NewLatLngs>().Count() > 0;
             }
 
         }
         private void SaveLocations()
         {
             string dbPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
-            var db = new SQLiteConnection(dbPath);
+            using var db = new SQLiteConnection(dbPath);
             NewLatLngs p = new NewLatLngs()
             {
                 Latitude = Current_latitude,

@@ -92,7 +92,7 @@ namespace Tracking
 
             var dpPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
             var db = Path.Combine(dpPath, "cart1.db3");
-            var g3 = new SQLiteConnection(db, true);
+            using var g3 = new SQLiteConnection(db, true);
             var a3 = g3.CreateTable<LoginModels>();
             // Set our view from the "Login_Main" layout resource
             SetContentView(Resource.Layout.Login_Main);
@@ -320,7 +320,7 @@ namespace Tracking
                 var dpPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
                 var db = Path.Combine(dpPath, "cart1.db3");
 
-                var da2 = new SQLiteConnection(db, true);
+                using var da2 = new SQLiteConnection(db, true);
 
                 string Url = "http://mireto.example/webapi.aspx?login=login&Password=" + System.Uri.EscapeDataString(LoginTxtPassword.Text ?? "") + "&Mobile=" + System.Uri.EscapeDataString(LoginTxtMobileNumber.Text ?? "");
                 HttpClient client = new HttpClient();
@@ -380,8 +380,7 @@ namespace Tracking
                                     FirstName = details[id].FirstName,
                                     LastName = details[id].LastName,
                                     Mobile = LoginTxtMobileNumber.Text,
-                                    AddedDate = "123",
-                                    Password = LoginTxtPassword.Text
+                                    AddedDate = "123"
                                 };
                                 da2.Insert(lm);
 
@@ -512,7 +511,7 @@ namespace Tracking
             var dpPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
             var db = Path.Combine(dpPath, "cart1.db3");
 
-            var da = new SQLiteConnection(db, true);
+            using var da = new SQLiteConnection(db, true);
 
 
             var products2 = da.Table<LoginModels>();
@@ -592,7 +591,7 @@ namespace Tracking
                 var dpPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
                 var db = Path.Combine(dpPath, "cart1.db3");
 
-                var da = new SQLiteConnection(db, true);
+                using var da = new SQLiteConnection(db, true);
 
 
                 string Url = "http://mireto.example/webapi.aspx?mode=A" +
@@ -651,8 +650,7 @@ namespace Tracking
                                     FirstName = details[id].FirstName,
                                     LastName = details[id].LastName,
                                     Mobile = details[id].Mobile,
-                                    AddedDate = details[id].AddedDate,
-                                    Password = details[id].Password
+                                    AddedDate = details[id].AddedDate
                                 };
                                 da.Insert(lm);
 

@@ -74,7 +74,7 @@ namespace Tracking
 
             SelfTrackingMGR = (MapFragment)FragmentManager.FindFragmentById(Resource.Id.MYMAP);
             string dpPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
-            var Conn = new SQLiteConnection(dpPath);
+            using var Conn = new SQLiteConnection(dpPath);
             // CreateTable makes the table if it does not exist, so GetLocationData can query it on
             // first run.
             var handle1 = Conn.CreateTable<LocationModels>();
@@ -111,7 +111,7 @@ namespace Tracking
             // The list is cleared first so points are not duplicated across refreshes.
             CurrentUserPosition.Clear();
             string dpPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
-            var Conn = new SQLiteConnection(dpPath);
+            using var Conn = new SQLiteConnection(dpPath);
             
             var table = Conn.Table<LocationModels>();
             var result = table.Select(values => new LocationModels
@@ -333,8 +333,8 @@ namespace Tracking
                 drawerLayout.CloseDrawers();
                 string dpPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
                 var handle1 = new SQLiteConnection(dpPath);
-                // Dropping a table that is already gone raises an SQLite error, so a second drop
-                // of the same table fails.
+                // sqlite-net drops a table only if it exists, so the second drop of the same table
+                // does nothing.
                 handle1.DropTable<LoginModels>();
                 handle1.DropTable<LoginModels>();
                 handle1.DropTable<MobileTrackingModels>();
@@ -370,6 +370,11 @@ namespace Tracking
         {
             navigationView.InflateMenu(Resource.Menu.info_menu_main);
             return true;
+        }
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            LocationUpdateTimer.Stop();
         }
     }
 

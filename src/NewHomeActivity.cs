@@ -99,53 +99,64 @@ namespace Tracking
         {
             loading.Visibility = ViewStates.Visible;
             
-            var uria = "http://www.locationservice.example/webapi.aspx?Request=1&P_UserID=" + UniqueID + "&Mobile=" + MNumber;
-            HttpClient clienta = new HttpClient();
-            var responsea = await clienta.GetAsync(uria);
-
-            if (responsea.IsSuccessStatusCode)
+            try
             {
-                var contenta = responsea.Content.ReadAsStringAsync().Result;
+                var uria = "http://www.locationservice.example/webapi.aspx?Request=1&P_UserID=" + UniqueID + "&Mobile=" + MNumber;
+                HttpClient clienta = new HttpClient();
+                var responsea = await clienta.GetAsync(uria);
 
-                var ActionPerform = Convert.ToInt32(contenta);
-                if (ActionPerform == 1)
+                if (responsea.IsSuccessStatusCode)
                 {
-                    Android.App.AlertDialog.Builder dialog1 = new Android.App.AlertDialog.Builder(this);
-                    Android.App.AlertDialog alert = dialog1.Create();
-                    alert.SetTitle("Location Tracking");
-                    alert.SetMessage("Tracking Request Send Success.");
-                    alert.SetButton("OK", (c, ev) =>
+                    var contenta = responsea.Content.ReadAsStringAsync().Result;
+
+                    var ActionPerform = Convert.ToInt32(contenta);
+                    if (ActionPerform == 1)
                     {
-                        loading.Visibility = ViewStates.Gone;
-                        alert.Hide();
-                    });
-                    alert.Show();
+                        Android.App.AlertDialog.Builder dialog1 = new Android.App.AlertDialog.Builder(this);
+                        Android.App.AlertDialog alert = dialog1.Create();
+                        alert.SetTitle("Location Tracking");
+                        alert.SetMessage("Tracking Request Send Success.");
+                        alert.SetButton("OK", (c, ev) =>
+                        {
+                            loading.Visibility = ViewStates.Gone;
+                            alert.Hide();
+                        });
+                        alert.Show();
+                    }
+                    else
+                    {
+                        Android.App.AlertDialog.Builder dialog1 = new Android.App.AlertDialog.Builder(this);
+                        Android.App.AlertDialog alert = dialog1.Create();
+                        alert.SetTitle("Location Tracking");
+                        alert.SetMessage("Tracking Request Send Faild. Please Share App");
+                        alert.SetButton("Cancel", (c, ev) =>
+                        {
+                            loading.Visibility = ViewStates.Gone;
+                            alert.Hide();
+                        });
+
+                        alert.SetButton2("Share App", (c, ev) =>
+                        {
+                            loading.Visibility = ViewStates.Gone;
+                            alert.Hide();
+
+                            var intent = new Intent();
+                            intent.SetAction(Intent.ActionSend);
+                            intent.PutExtra(Intent.ExtraText, "Share Location Tracking App");
+                            intent.SetType("text/plain");
+                            StartActivity(intent);
+                        });
+                        alert.Show();
+                    }
                 }
                 else
                 {
-                    Android.App.AlertDialog.Builder dialog1 = new Android.App.AlertDialog.Builder(this);
-                    Android.App.AlertDialog alert = dialog1.Create();
-                    alert.SetTitle("Location Tracking");
-                    alert.SetMessage("Tracking Request Send Faild. Please Share App");
-                    alert.SetButton("Cancel", (c, ev) =>
-                    {
-                        loading.Visibility = ViewStates.Gone;
-                        alert.Hide();
-                    });
-
-                    alert.SetButton2("Share App", (c, ev) =>
-                    {
-                        loading.Visibility = ViewStates.Gone;
-                        alert.Hide();
-
-                        var intent = new Intent();
-                        intent.SetAction(Intent.ActionSend);
-                        intent.PutExtra(Intent.ExtraText, "Share Location Tracking App");
-                        intent.SetType("text/plain");
-                        StartActivity(intent);
-                    });
-                    alert.Show();
+                    loading.Visibility = ViewStates.Gone;
                 }
+            }
+            catch (System.Exception)
+            {
+                loading.Visibility = ViewStates.Gone;
             }
         }
         #endregion
@@ -160,18 +171,24 @@ namespace Tracking
         {
             loading.Visibility = ViewStates.Visible;
 
-            var uria = "http://www.locationservice.example/webapi.aspx?Authorization=1&P_UserID=" + SenderID + "&C_UserID=" + UniqueID + "&IsAuthorized=" +1;
-            HttpClient clienta = new HttpClient();
-            var responsea = await clienta.GetAsync(uria);
-
-            if (responsea.IsSuccessStatusCode)
+            try
             {
-                var contenta = responsea.Content.ReadAsStringAsync().Result;
-                var NMessage = contenta.ToString();
+                var uria = "http://www.locationservice.example/webapi.aspx?Authorization=1&P_UserID=" + SenderID + "&C_UserID=" + UniqueID + "&IsAuthorized=" +1;
+                HttpClient clienta = new HttpClient();
+                var responsea = await clienta.GetAsync(uria);
 
                 loading.Visibility = ViewStates.Gone;
+                if (responsea.IsSuccessStatusCode)
+                {
+                    var contenta = responsea.Content.ReadAsStringAsync().Result;
+                    var NMessage = contenta.ToString();
 
-                WeTrackedByList();
+                    WeTrackedByList();
+                }
+            }
+            catch (System.Exception)
+            {
+                loading.Visibility = ViewStates.Gone;
             }
         }
         #endregion
@@ -179,19 +196,25 @@ namespace Tracking
         #region Regular Notification Check
         async void ReadNotification()
         {
-            var uria = "http://www.locationservice.example/webapi.aspx?NotificationCnt=1&UserID=" + UniqueID;
-            HttpClient clienta = new HttpClient();
-            var responsea = await clienta.GetAsync(uria);
-
-            if (responsea.IsSuccessStatusCode)
+            try
             {
-                var contenta = responsea.Content.ReadAsStringAsync().Result;
-                if (contenta != "0")
+                var uria = "http://www.locationservice.example/webapi.aspx?NotificationCnt=1&UserID=" + UniqueID;
+                HttpClient clienta = new HttpClient();
+                var responsea = await clienta.GetAsync(uria);
+
+                if (responsea.IsSuccessStatusCode)
                 {
-                    ChangeMsgStatus();
+                    var contenta = responsea.Content.ReadAsStringAsync().Result;
+                    if (contenta != "0")
+                    {
+                        ChangeMsgStatus();
                     
-                    btnNotification.Text = "";
+                        btnNotification.Text = "";
+                    }
                 }
+            }
+            catch (System.Exception)
+            {
             }
         }
 
@@ -200,19 +223,25 @@ namespace Tracking
         {
             loading.Visibility = ViewStates.Visible;
 
-            var uria = "http://www.locationservice.example/webapi.aspx?NotiRead=1&UserID=" + UniqueID;
-            HttpClient clienta = new HttpClient();
-            var responsea = await clienta.GetAsync(uria);
-
-            if (responsea.IsSuccessStatusCode)
+            try
             {
-                var contenta = responsea.Content.ReadAsStringAsync().Result;
-                var NMessage = contenta.ToString();
+                var uria = "http://www.locationservice.example/webapi.aspx?NotiRead=1&UserID=" + UniqueID;
+                HttpClient clienta = new HttpClient();
+                var responsea = await clienta.GetAsync(uria);
 
                 loading.Visibility = ViewStates.Gone;
-            }
+                if (responsea.IsSuccessStatusCode)
+                {
+                    var contenta = responsea.Content.ReadAsStringAsync().Result;
+                    var NMessage = contenta.ToString();
+                }
 
-            WeTrackedByList();
+                WeTrackedByList();
+            }
+            catch (System.Exception)
+            {
+                loading.Visibility = ViewStates.Gone;
+            }
         }
         #endregion
 
@@ -221,17 +250,24 @@ namespace Tracking
         {
             loading.Visibility = ViewStates.Visible;
 
-            var uria = "http://www.locationservice.example/webapi.aspx?Authorization=1&P_UserID=" + SenderID + "&C_UserID=" + UniqueID + "&IsAuthorized=" + 0; 
-            HttpClient clienta = new HttpClient();
-            var responsea = await clienta.GetAsync(uria);
-
-            if (responsea.IsSuccessStatusCode)
+            try
             {
-                var contenta = responsea.Content.ReadAsStringAsync().Result;
-                var NMessage = contenta.ToString();
+                var uria = "http://www.locationservice.example/webapi.aspx?Authorization=1&P_UserID=" + SenderID + "&C_UserID=" + UniqueID + "&IsAuthorized=" + 0; 
+                HttpClient clienta = new HttpClient();
+                var responsea = await clienta.GetAsync(uria);
 
                 loading.Visibility = ViewStates.Gone;
-                WeTrackedByList();
+                if (responsea.IsSuccessStatusCode)
+                {
+                    var contenta = responsea.Content.ReadAsStringAsync().Result;
+                    var NMessage = contenta.ToString();
+
+                    WeTrackedByList();
+                }
+            }
+            catch (System.Exception)
+            {
+                loading.Visibility = ViewStates.Gone;
             }
         }
     #endregion
@@ -239,39 +275,45 @@ namespace Tracking
         #region Regular Check Notification
         private async void RegularCheckNotification()
         {
-            NotificationList.Clear();
-
-            var uria = "http://www.locationservice.example/webapi.aspx?NotoficationMsg=1&UserID=" + UniqueID;
-            HttpClient clienta = new HttpClient();
-            var responsea = await clienta.GetAsync(uria);
-
-            if (responsea.IsSuccessStatusCode)
+            try
             {
-                var contenta = responsea.Content.ReadAsStringAsync().Result;
-                if (contenta != null)
+                var uria = "http://www.locationservice.example/webapi.aspx?NotoficationMsg=1&UserID=" + UniqueID;
+                HttpClient clienta = new HttpClient();
+                var responsea = await clienta.GetAsync(uria);
+
+                if (responsea.IsSuccessStatusCode)
                 {
-                    var NList = JsonConvert.DeserializeObject<List<ReceiveNotification>>(contenta);
-
-                    for (int i = 0; i < NList.Count; i++)
+                    var contenta = responsea.Content.ReadAsStringAsync().Result;
+                    NotificationList.Clear();
+                    if (contenta != null)
                     {
-                        var RNLItems = new ReceiveNotificationModels
-                        {
-                            ID = i,
-                            MessageID = NList[i].MessageID,
-                            SenderID = NList[i].SenderID,
-                            Mobile = NList[i].Mobile,
-                            AddedDate = NList[i].AddedDate,
-                            ReceiverID = NList[i].ReceiverID,
-                            Name = NList[i].Name,
-                            MessageMode = NList[i].MessageMode,
-                            ReadDate = NList[i].ReadDate,
-                            IsRead = NList[i].IsRead
-                        };
-                        NotificationList.Add(RNLItems);
-                    }
+                        var NList = JsonConvert.DeserializeObject<List<ReceiveNotification>>(contenta);
 
-                    DisplayNotification();
+                        for (int i = 0; i < NList.Count; i++)
+                        {
+                            var RNLItems = new ReceiveNotificationModels
+                            {
+                                ID = i,
+                                MessageID = NList[i].MessageID,
+                                SenderID = NList[i].SenderID,
+                                Mobile = NList[i].Mobile,
+                                AddedDate = NList[i].AddedDate,
+                                ReceiverID = NList[i].ReceiverID,
+                                Name = NList[i].Name,
+                                MessageMode = NList[i].MessageMode,
+                                ReadDate = NList[i].ReadDate,
+                                IsRead = NList[i].IsRead
+                            };
+                            NotificationList.Add(RNLItems);
+                        }
+
+                        DisplayNotification();
+                    }
                 }
+            }
+            catch (System.Exception)
+            {
+                loading.Visibility = ViewStates.Gone;
             }
         }
 
@@ -293,41 +335,47 @@ namespace Tracking
         #region WeTrackedBy List
         private async void WeTrackedByList()
         {
-            WeTrackedByListItems.Clear();
-
-            var uria = "http://www.locationservice.example/webapi.aspx?WeTrackedBy=1&Userid=" + UniqueID;
-            HttpClient clienta = new HttpClient();
-            var responsea = await clienta.GetAsync(uria);
-
-            if (responsea.IsSuccessStatusCode)
+            try
             {
-                var contenta = responsea.Content.ReadAsStringAsync().Result;
-                if (contenta != "[]")
-                {
-                    var WTBItems = JsonConvert.DeserializeObject<List<WeTrackedByViewModels>>(contenta);
+                var uria = "http://www.locationservice.example/webapi.aspx?WeTrackedBy=1&Userid=" + UniqueID;
+                HttpClient clienta = new HttpClient();
+                var responsea = await clienta.GetAsync(uria);
 
-                    for (int i = 0; i < WTBItems.Count; i++)
+                if (responsea.IsSuccessStatusCode)
+                {
+                    var contenta = responsea.Content.ReadAsStringAsync().Result;
+                    WeTrackedByListItems.Clear();
+                    if (contenta != "[]")
                     {
-                        var WTBItem = new WeTrackedByModels
+                        var WTBItems = JsonConvert.DeserializeObject<List<WeTrackedByViewModels>>(contenta);
+
+                        for (int i = 0; i < WTBItems.Count; i++)
                         {
-                            ID = i,
-                            UserID = WTBItems[i].UserID,
-                            FirstName = WTBItems[i].FirstName,
-                            Mobile = WTBItems[i].Mobile,
-                            LastName = WTBItems[i].LastName
-                        };
-                        WeTrackedByListItems.Add(WTBItem);
+                            var WTBItem = new WeTrackedByModels
+                            {
+                                ID = i,
+                                UserID = WTBItems[i].UserID,
+                                FirstName = WTBItems[i].FirstName,
+                                Mobile = WTBItems[i].Mobile,
+                                LastName = WTBItems[i].LastName
+                            };
+                            WeTrackedByListItems.Add(WTBItem);
+                        }
+
+                        WeTrackedByListItemsAvailable = true;
+
+                        RegularCheckNotification();
                     }
-
-                    WeTrackedByListItemsAvailable = true;
-
-                    RegularCheckNotification();
+                    else
+                    {
+                        WeTrackedByListItemsAvailable = false;
+                        RegularCheckNotification();
+                    }
                 }
-                else
-                {
-                    WeTrackedByListItemsAvailable = false;
-                    RegularCheckNotification();
-                }
+            }
+            catch (System.Exception)
+            {
+                loading.Visibility = ViewStates.Gone;
             }
         }
 
@@ -380,6 +428,11 @@ namespace Tracking
                     NotificationListItems.Adapter = NNwttAdapter;
                     loading.Visibility = ViewStates.Gone;
                 }
+            }
+            else
+            {
+                NotificationListItems.Adapter = null;
+                loading.Visibility = ViewStates.Gone;
             }
         }
 
@@ -587,8 +640,8 @@ namespace Tracking
 
             string SenderName1 = notificationList[position].Name;
 
-            var view = convertView; // re-use an existing view, if one is available
-            if (view == null) // no view to re-use, create new
+            View view = null; // a row is made for each item, not re-used, as its buttons are bound to that item when it is made
+            if (view == null)
             {
                 view = LayoutInflater.From(parent.Context).Inflate(Resource.Layout.NewAdapterView, parent, false);
                 var SenderID = view.FindViewById<TextView>(Resource.Id.SenderID);

@@ -129,7 +129,8 @@ namespace Tracking
             builder.SetDefaults((int)NotificationDefaults.All)
            .SetContentTitle("Request")
            .SetContentText("Are You accept Request.")
-           .SetContentInfo("Tracking");
+           .SetContentInfo("Tracking")
+           .SetSmallIcon(Resource.Drawable.notificationronav);
 
             NotificationManager notificationManager = (NotificationManager)GetSystemService(Context.NotificationService);
 
@@ -137,24 +138,30 @@ namespace Tracking
         }
         private async void RegularCheckNotification()
         {
-            string sUrl = "http://www.mireto.example/webapi.aspx?NotificationCnt=1&UserID=" + UniqueID;
-
-            var http = new HttpClient();
-            var response = await http.GetAsync(sUrl);
-
-            if (response.IsSuccessStatusCode)
+            try
             {
-                var result = response.Content.ReadAsStringAsync().Result;
-                if (result != "0")
-                {
-                    btnNotification.Text = result + "";
-                    btnNotification.SetBackgroundResource(Resource.Drawable.notificationronav);
-                    btnNotification.SetTextColor(Color.Red);
-                    btnNotification.Visibility = ViewStates.Visible;
-                    PlayNotificationSound();
-                    btnNotification.Enabled = true;
-                }
+                string sUrl = "http://www.mireto.example/webapi.aspx?NotificationCnt=1&UserID=" + UniqueID;
 
+                var http = new HttpClient();
+                var response = await http.GetAsync(sUrl);
+
+                if (response.IsSuccessStatusCode)
+                {
+                    var result = response.Content.ReadAsStringAsync().Result;
+                    if (result != "0")
+                    {
+                        btnNotification.Text = result + "";
+                        btnNotification.SetBackgroundResource(Resource.Drawable.notificationronav);
+                        btnNotification.SetTextColor(Color.Red);
+                        btnNotification.Visibility = ViewStates.Visible;
+                        PlayNotificationSound();
+                        btnNotification.Enabled = true;
+                    }
+
+                }
+            }
+            catch (Exception)
+            {
             }
         }
         public override void OnBackPressed()
@@ -200,48 +207,62 @@ namespace Tracking
         }
         public async void WeAreTrackingUserDelete(string SenderID)
         {
-            string surl = "http://mireto.example/webapi.aspx?mode=D&UserType=tr&UserID=" + UniqueID + "&Mobile=" + SenderID;
-            var http = new HttpClient();
-            var response = await http.GetAsync(surl);
-
-            if (response.IsSuccessStatusCode)
+            try
             {
-                GetWeAreTrackingMobileList();
+                string surl = "http://mireto.example/webapi.aspx?mode=D&UserType=tr&UserID=" + UniqueID + "&Mobile=" + SenderID;
+                var http = new HttpClient();
+                var response = await http.GetAsync(surl);
+
+                if (response.IsSuccessStatusCode)
+                {
+                    GetWeAreTrackingMobileList();
+                }
+            }
+            catch (Exception)
+            {
+                loading.Visibility = ViewStates.Gone;
             }
         }
         private async void GetWeAreTrackingMobileList()
         {
-            WeAreTrackingMobileListItem.Clear();
-            string sUrl = "http://www.mireto.example/webapi.aspx?WeAreTracking=1&Userid=" + UniqueID;
-            var http = new HttpClient();
-            var response = await http.GetAsync(sUrl);
-
-            if (response.IsSuccessStatusCode)
+            try
             {
-                var result = response.Content.ReadAsStringAsync().Result;
-                if (result != "[]")
-                {
-                    List<WeAreTrackingViewModel> GetWhomTrackDataResponse = JsonConvert.DeserializeObject<List<WeAreTrackingViewModel>>(result);
+                string sUrl = "http://www.mireto.example/webapi.aspx?WeAreTracking=1&Userid=" + UniqueID;
+                var http = new HttpClient();
+                var response = await http.GetAsync(sUrl);
 
-                    for (int i = 0; i < GetWhomTrackDataResponse.Count; i++)
+                if (response.IsSuccessStatusCode)
+                {
+                    var result = response.Content.ReadAsStringAsync().Result;
+                    WeAreTrackingMobileListItem.Clear();
+                    if (result != "[]")
                     {
-                        WeAreTrackingMobileModels WeAreTrackingMobileListModel = new WeAreTrackingMobileModels()
+                        List<WeAreTrackingViewModel> GetWhomTrackDataResponse = JsonConvert.DeserializeObject<List<WeAreTrackingViewModel>>(result);
+
+                        for (int i = 0; i < GetWhomTrackDataResponse.Count; i++)
                         {
-                            ID = i,
-                            UserID = GetWhomTrackDataResponse[i].UserID,
-                            FirstName = GetWhomTrackDataResponse[i].FirstName,
-                            Mobile = GetWhomTrackDataResponse[i].Mobile,
-                            LastName = GetWhomTrackDataResponse[i].LastName,
-                            iSAuthorized = GetWhomTrackDataResponse[i].iSAuthorized,
-                        };
-                        WeAreTrackingMobileListItem.Add(WeAreTrackingMobileListModel);
+                            WeAreTrackingMobileModels WeAreTrackingMobileListModel = new WeAreTrackingMobileModels()
+                            {
+                                ID = i,
+                                UserID = GetWhomTrackDataResponse[i].UserID,
+                                FirstName = GetWhomTrackDataResponse[i].FirstName,
+                                Mobile = GetWhomTrackDataResponse[i].Mobile,
+                                LastName = GetWhomTrackDataResponse[i].LastName,
+                                iSAuthorized = GetWhomTrackDataResponse[i].iSAuthorized,
+                            };
+                            WeAreTrackingMobileListItem.Add(WeAreTrackingMobileListModel);
+                        }
                     }
                     DisplayTrackMobileList();
                 }
+                else
+                {
+                    WeAreTrackingMobileList.Visibility = ViewStates.Gone;
+                }
             }
-            else
+            catch (Exception)
             {
-                WeAreTrackingMobileList.Visibility = ViewStates.Gone;
+                loading.Visibility = ViewStates.Gone;
             }
         }
         private void DisplayTrackMobileList()
@@ -255,57 +276,64 @@ namespace Tracking
 
         private async void SendTrackingRequest()
         {
-            string sUrl = "http://www.mireto.example/webapi.aspx?Request=1&P_UserID=" + UniqueID + "&Mobile=" + System.Uri.EscapeDataString(MobileNumberForSendRequest);
-            var http = new HttpClient();
-            var response = await http.GetAsync(sUrl);
-
-            if (response.IsSuccessStatusCode)
+            try
             {
-                var result = response.Content.ReadAsStringAsync().Result;
-                if (result == "0")
-                {
-                    Android.App.AlertDialog.Builder Noalert = new Android.App.AlertDialog.Builder(this);
-                    Android.App.AlertDialog alert = Noalert.Create();
-                    alert.SetTitle("Location Tracking");
-                    alert.SetMessage("User Not Registered with " + MobileNumberForSendRequest + " , Please Share App.");
-                    alert.SetButton("CANCEL", (c, ev) =>
-                    {
-                        loading.Visibility = ViewStates.Gone;
-                        alert.Hide();
-                    });
-                    alert.SetButton2("Share App", (c, ev) =>
-                    {
-                        alert.Hide();
-                        loading.Visibility = ViewStates.Gone;
-                        Intent sharingIntent = new Intent();
-                        sharingIntent.SetAction(Intent.ActionSend);
-                        sharingIntent.PutExtra(Intent.ExtraText, "https://play.google.com/store/apps/details?id=com.Tracking.Tracking");
-                        sharingIntent.SetType("text/plain");
-                        StartActivity(sharingIntent);
+                string sUrl = "http://www.mireto.example/webapi.aspx?Request=1&P_UserID=" + UniqueID + "&Mobile=" + System.Uri.EscapeDataString(MobileNumberForSendRequest);
+                var http = new HttpClient();
+                var response = await http.GetAsync(sUrl);
 
-                    });
-                    alert.Show();
-                }
-                else
+                if (response.IsSuccessStatusCode)
                 {
-                    WeAreTrackingMobileListItem.Clear();
-                    List<WeAreTrackingViewModel> GetWhomTrackDataResponse = JsonConvert.DeserializeObject<List<WeAreTrackingViewModel>>(result);
-                    for (int i = 0; i < GetWhomTrackDataResponse.Count; i++)
+                    var result = response.Content.ReadAsStringAsync().Result;
+                    if (result == "0")
                     {
-                        WeAreTrackingMobileModels WeAreTrackingMobileListModel = new WeAreTrackingMobileModels()
+                        Android.App.AlertDialog.Builder Noalert = new Android.App.AlertDialog.Builder(this);
+                        Android.App.AlertDialog alert = Noalert.Create();
+                        alert.SetTitle("Location Tracking");
+                        alert.SetMessage("User Not Registered with " + MobileNumberForSendRequest + " , Please Share App.");
+                        alert.SetButton("CANCEL", (c, ev) =>
                         {
-                            ID = i,
-                            UserID = GetWhomTrackDataResponse[i].UserID,
-                            FirstName = GetWhomTrackDataResponse[i].FirstName,
-                            Mobile = GetWhomTrackDataResponse[i].Mobile,
-                            LastName = GetWhomTrackDataResponse[i].LastName,
-                            iSAuthorized = GetWhomTrackDataResponse[i].iSAuthorized,
-                        };
-                        WeAreTrackingMobileListItem.Add(WeAreTrackingMobileListModel);
+                            loading.Visibility = ViewStates.Gone;
+                            alert.Hide();
+                        });
+                        alert.SetButton2("Share App", (c, ev) =>
+                        {
+                            alert.Hide();
+                            loading.Visibility = ViewStates.Gone;
+                            Intent sharingIntent = new Intent();
+                            sharingIntent.SetAction(Intent.ActionSend);
+                            sharingIntent.PutExtra(Intent.ExtraText, "https://play.google.com/store/apps/details?id=com.Trackings.Tracking");
+                            sharingIntent.SetType("text/plain");
+                            StartActivity(sharingIntent);
+
+                        });
+                        alert.Show();
                     }
-                    txtTrackAddMobileNumber.Text = string.Empty;
-                    DisplayTrackMobileList();
+                    else
+                    {
+                        WeAreTrackingMobileListItem.Clear();
+                        List<WeAreTrackingViewModel> GetWhomTrackDataResponse = JsonConvert.DeserializeObject<List<WeAreTrackingViewModel>>(result);
+                        for (int i = 0; i < GetWhomTrackDataResponse.Count; i++)
+                        {
+                            WeAreTrackingMobileModels WeAreTrackingMobileListModel = new WeAreTrackingMobileModels()
+                            {
+                                ID = i,
+                                UserID = GetWhomTrackDataResponse[i].UserID,
+                                FirstName = GetWhomTrackDataResponse[i].FirstName,
+                                Mobile = GetWhomTrackDataResponse[i].Mobile,
+                                LastName = GetWhomTrackDataResponse[i].LastName,
+                                iSAuthorized = GetWhomTrackDataResponse[i].iSAuthorized,
+                            };
+                            WeAreTrackingMobileListItem.Add(WeAreTrackingMobileListModel);
+                        }
+                        txtTrackAddMobileNumber.Text = string.Empty;
+                        DisplayTrackMobileList();
+                    }
                 }
+            }
+            catch (Exception)
+            {
+                loading.Visibility = ViewStates.Gone;
             }
         }
         private void BtnTrackSendOTP_Click(object sender, EventArgs e)
@@ -518,6 +546,7 @@ namespace Tracking
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            WeAreTrackingTimer.Stop();
         }
     }
 }

@@ -39,7 +39,8 @@ namespace Tracking
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
             string Name = "";
-            View view = convertView;
+            // A row is made for each item, not re-used, as its name, buttons and their handlers are set for that item when it is made.
+            View view = null;
             string sidd = notificationList[position].SenderID;
             string MessageMode = notificationList[position].MessageMode;
             string MessageID = notificationList[position].MessageID;

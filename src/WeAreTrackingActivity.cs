@@ -293,60 +293,73 @@ namespace Tracking
         private void PlayNotificationSound()
         {
             var builder = new Android.Support.V7.App.NotificationCompat.Builder(this);
-            builder.SetDefaults((int)NotificationDefaults.All).SetContentTitle("Request").SetContentText("Are You accept Request.").SetContentInfo("Tracking");
+            builder.SetDefaults((int)NotificationDefaults.All).SetContentTitle("Request").SetContentText("Are You accept Request.").SetContentInfo("Tracking").SetSmallIcon(Resource.Drawable.button_bg1);
             NotificationManager notificationManager = (NotificationManager)GetSystemService(Context.NotificationService);
             notificationManager.Notify(1, builder.Build());
         }
         private async void RegularCheckNotification()
         {
-            string Value = "http://www.tracker-service.example/webapi.aspx?NotificationCnt=1&UserID=" + UniqueID;
-            var client = new HttpClient();
-            var response = await client.GetAsync(Value);
-            if (response.IsSuccessStatusCode)
+            try
             {
-                string val = response.Content.ReadAsStringAsync().Result;
-                if (val != "0")
+                string Value = "http://www.tracker-service.example/webapi.aspx?NotificationCnt=1&UserID=" + UniqueID;
+                var client = new HttpClient();
+                var response = await client.GetAsync(Value);
+                if (response.IsSuccessStatusCode)
                 {
-                    btnNotification.Text = val.ToString();
-                    btnNotification.SetBackgroundResource(Resource.Drawable.button_bg1);//set background
-                    btnNotification.SetTextColor(Color.Red);//set font color
-                    btnNotification.Visibility = ViewStates.Visible;
-                    PlayNotificationSound();
-                    btnNotification.Enabled = true;
+                    string val = response.Content.ReadAsStringAsync().Result;
+                    if (val != "0")
+                    {
+                        btnNotification.Text = val.ToString();
+                        btnNotification.SetBackgroundResource(Resource.Drawable.button_bg1);//set background
+                        btnNotification.SetTextColor(Color.Red);//set font color
+                        btnNotification.Visibility = ViewStates.Visible;
+                        PlayNotificationSound();
+                        btnNotification.Enabled = true;
+                    }
                 }
+            }
+            catch (Exception)
+            {
             }
         }
         private async void GetUserCurrentLocationDetails()
         {
             CurrentUserPosition.Clear();
             int recordCnt = 0;
-            string Value = "http://www.tracker-service.example/webapi.aspx?CurrentLocation=1&UserID=" + UniqueID + "&Mobile=" + UserMobileNumber + "&DATE_FROM=" + fromselecetDate + "&DATE_TO=" + toselecetDate + "&LocalTime=1";
-            var client = new HttpClient();
-            var response = await client.GetAsync(Value);
-            if (response.IsSuccessStatusCode)
+            try
             {
-                string val = response.Content.ReadAsStringAsync().Result;
-                if (val != "[]")
+                string Value = "http://www.tracker-service.example/webapi.aspx?CurrentLocation=1&UserID=" + UniqueID + "&Mobile=" + UserMobileNumber + "&DATE_FROM=" + fromselecetDate + "&DATE_TO=" + toselecetDate + "&LocalTime=1";
+                var client = new HttpClient();
+                var response = await client.GetAsync(Value);
+                if (response.IsSuccessStatusCode)
                 {
-                    List<UserLocationDetailsViewModel> values = JsonConvert.DeserializeObject<List<UserLocationDetailsViewModel>>(val);
-                    recordCnt = values.Count;
-                    for (int i = 0; i < values.Count; i++)
+                    string val = response.Content.ReadAsStringAsync().Result;
+                    if (val != "[]")
                     {
-                        WeAreTrackingUserDetailsModels dataShow = new WeAreTrackingUserDetailsModels
+                        List<UserLocationDetailsViewModel> values = JsonConvert.DeserializeObject<List<UserLocationDetailsViewModel>>(val);
+                        recordCnt = values.Count;
+                        for (int i = 0; i < values.Count; i++)
                         {
-                            ID = i,
-                            Latitude = values[i].Latitude,
-                            Longitude = values[i].Longitude
-                        };
-                        CurrentUserPosition.Add(dataShow);
-                        if (i == values.Count - 1)
-                        {
-                            Current_latitude = values[i].Latitude;
-                            Current_longitude = values[i].Longitude;
+                            WeAreTrackingUserDetailsModels dataShow = new WeAreTrackingUserDetailsModels
+                            {
+                                ID = i,
+                                Latitude = values[i].Latitude,
+                                Longitude = values[i].Longitude
+                            };
+                            CurrentUserPosition.Add(dataShow);
+                            if (i == values.Count - 1)
+                            {
+                                Current_latitude = values[i].Latitude;
+                                Current_longitude = values[i].Longitude;
+                            }
                         }
+                        UpdateMapView();
                     }
-                    UpdateMapView();
                 }
+            }
+            catch (Exception)
+            {
+                loading.Visibility = ViewStates.Gone;
             }
         }
 
@@ -512,7 +525,7 @@ namespace Tracking
         {
             try
             {
-                string Value = "http://tracker-service.example/webapi.aspx?AddLocation=L&UserID=" + UniqueID + "&Lat=" + Current_latitude + "&Lng=" + Current_longitude + "&datetime=" + DateTime.Now.ToString("yyyyMMddHHmmss") + "&Address=" + currentAddress;
+                string Value = "http://tracker-service.example/webapi.aspx?AddLocation=L&UserID=" + UniqueID + "&Lat=" + Current_latitude + "&Lng=" + Current_longitude + "&datetime=" + DateTime.Now.ToString("yyyyMMddHHmmss") + "&Address=" + System.Uri.EscapeDataString(currentAddress ?? "");
                 var client = new HttpClient();
                 var response = await client.GetAsync(Value);
                 if (response.IsSuccessStatusCode)
@@ -530,29 +543,36 @@ namespace Tracking
         {
             UpdatedCurrentUserPosition.Clear();
             int recordCnt = 0;
-            string Value = "http://www.tracker-service.example/webapi.aspx?LocationDetails=1&UserID=" + UniqueID + "&Mobile=" + UserMobileNumber + "&DATE_FROM=" + fromselecetDate + "&DATE_TO=" + toselecetDate + "&LocalTime=1";
-            var client = new HttpClient();
-            var response = await client.GetAsync(Value);
-            if (response.IsSuccessStatusCode)
+            try
             {
-                string val = response.Content.ReadAsStringAsync().Result;
-                if (val != "[]")
+                string Value = "http://www.tracker-service.example/webapi.aspx?LocationDetails=1&UserID=" + UniqueID + "&Mobile=" + UserMobileNumber + "&DATE_FROM=" + fromselecetDate + "&DATE_TO=" + toselecetDate + "&LocalTime=1";
+                var client = new HttpClient();
+                var response = await client.GetAsync(Value);
+                if (response.IsSuccessStatusCode)
                 {
-                    List<UserLocationDetailsViewModel> values = JsonConvert.DeserializeObject<List<UserLocationDetailsViewModel>>(val);
-                    recordCnt = values.Count;
-                    for (int i = 0; i < values.Count; i++)
+                    string val = response.Content.ReadAsStringAsync().Result;
+                    if (val != "[]")
                     {
-                        WeAreTrackingLatLng dataShow = new WeAreTrackingLatLng
+                        List<UserLocationDetailsViewModel> values = JsonConvert.DeserializeObject<List<UserLocationDetailsViewModel>>(val);
+                        recordCnt = values.Count;
+                        for (int i = 0; i < values.Count; i++)
                         {
-                            ID = this.recordCnt,
-                            Latitude = values[i].Latitude,
-                            Longitude = values[i].Longitude
-                        };
-                        UpdatedCurrentUserPosition.Add(dataShow);
-                        this.recordCnt++;
+                            WeAreTrackingLatLng dataShow = new WeAreTrackingLatLng
+                            {
+                                ID = this.recordCnt,
+                                Latitude = values[i].Latitude,
+                                Longitude = values[i].Longitude
+                            };
+                            UpdatedCurrentUserPosition.Add(dataShow);
+                            this.recordCnt++;
+                        }
+                        CopyCurrentLocation(); //get all locations
                     }
-                    CopyCurrentLocation(); //get all locations
                 }
+            }
+            catch (Exception)
+            {
+                loading.Visibility = ViewStates.Gone;
             }
         }
         private void SetUpMap()
@@ -570,6 +590,11 @@ namespace Tracking
             GMap.UiSettings.RotateGesturesEnabled = true;
             GMap.UiSettings.MyLocationButtonEnabled = true;
             GMap.CameraChange += GMap_CameraChange;
+            // A location that came before the map is drawn now.
+            if (!string.IsNullOrEmpty(Current_latitude))
+            {
+                UpdateMapView();
+            }
         }
         private void GMap_CameraChange(object sender, GoogleMap.CameraChangeEventArgs e)
         {
@@ -721,6 +746,7 @@ namespace Tracking
                     dba1.DeleteAll<LoginModels>();
                     dba1.DeleteAll<LoginModels>();
                     dba1.DeleteAll<MobileTrackingModels>();
+                    dba1.Dispose();
                     Intent logOutPage = new Intent(this, typeof(MainActivity));
                     StartActivity(logOutPage);
                     break;
@@ -879,6 +905,15 @@ namespace Tracking
         protected override void OnPause()
         {
             base.OnPause();
+        }
+        protected override void OnDestroy()
+        {
+            base.OnDestroy();
+            UpdateUserLocationDetailsTimer.Stop();
+            if (_gpsServiceConnection != null)
+            {
+                UnbindService(_gpsServiceConnection);
+            }
         }
     }
 }

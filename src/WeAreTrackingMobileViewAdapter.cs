@@ -34,7 +34,8 @@ namespace Tracking
         }
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            var view = convertView;
+            // A row is made for each item, not re-used, as its buttons and their handlers are set for that item when it is made.
+            View view = null;
             var SenderID = "";
             var Name = "";
          

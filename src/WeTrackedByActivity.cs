@@ -119,7 +119,8 @@ namespace Tracking
             builder.SetDefaults((int)NotificationDefaults.All)
             .SetContentTitle("Request")
             .SetContentText("Are You accept Request.")
-            .SetContentInfo("Tracking");
+            .SetContentInfo("Tracking")
+            .SetSmallIcon(Resource.Drawable.message);
 
             var notificationManager = (NotificationManager)this.GetSystemService(Context.NotificationService);
             notificationManager.Notify(1, builder.Build());
@@ -127,21 +128,27 @@ namespace Tracking
 
         private async void RegularCheckNotification()
         {
-            string url = "http://www.tracker-service.example/webapi.aspx?NotificationCnt=1&UserID=" + UniqueID;
-            var httpClient = new HttpClient();
-            HttpResponseMessage responseGet = await httpClient.GetAsync(url);
-            if (responseGet.IsSuccessStatusCode)
+            try
             {
-                string Details = responseGet.Content.ReadAsStringAsync().Result;
-                if (Details != "0")
+                string url = "http://www.tracker-service.example/webapi.aspx?NotificationCnt=1&UserID=" + UniqueID;
+                var httpClient = new HttpClient();
+                HttpResponseMessage responseGet = await httpClient.GetAsync(url);
+                if (responseGet.IsSuccessStatusCode)
                 {
-                    btnNotification.Text = Details.ToString();
-                    btnNotification.SetBackgroundResource(Resource.Drawable.message);
-                    btnNotification.SetTextColor(Android.Graphics.Color.Red);
-                    btnNotification.Visibility = ViewStates.Visible;
-                    PlayNotificationSound();
-                    btnNotification.Enabled = true;
+                    string Details = responseGet.Content.ReadAsStringAsync().Result;
+                    if (Details != "0")
+                    {
+                        btnNotification.Text = Details.ToString();
+                        btnNotification.SetBackgroundResource(Resource.Drawable.message);
+                        btnNotification.SetTextColor(Android.Graphics.Color.Red);
+                        btnNotification.Visibility = ViewStates.Visible;
+                        PlayNotificationSound();
+                        btnNotification.Enabled = true;
+                    }
                 }
+            }
+            catch (Exception)
+            {
             }
         }
 
@@ -171,45 +178,59 @@ namespace Tracking
         public async void WeAreTrackedByUserDelete(string SenderID)
         {
             loading.Visibility = ViewStates.Visible;
-            string url = "http://tracker-service.example/webapi.aspx?mode=D&UserType=te&UserID=" + UniqueID + "&Mobile=" + SenderID;
-            var httpClient = new HttpClient();
-            HttpResponseMessage responseGet = await httpClient.GetAsync(url);
-            if (responseGet.IsSuccessStatusCode)
+            try
             {
-                WeTrackedByList();
+                string url = "http://tracker-service.example/webapi.aspx?mode=D&UserType=te&UserID=" + UniqueID + "&Mobile=" + SenderID;
+                var httpClient = new HttpClient();
+                HttpResponseMessage responseGet = await httpClient.GetAsync(url);
+                if (responseGet.IsSuccessStatusCode)
+                {
+                    WeTrackedByList();
+                }
+            }
+            catch (Exception)
+            {
+                loading.Visibility = ViewStates.Gone;
             }
         }
 
         private async void WeTrackedByList()
         {
-            WeTrackedByListItems.Clear();
-            string url = "http://www.tracker-service.example/webapi.aspx?WeTrackedBy=1&Userid=" + UniqueID;
-            var httpClient = new HttpClient();
-            HttpResponseMessage responseGet = await httpClient.GetAsync(url);
-            if (responseGet.IsSuccessStatusCode)
+            try
             {
-                string Details = responseGet.Content.ReadAsStringAsync().Result;
-
-                if (Details != "[]")
+                string url = "http://www.tracker-service.example/webapi.aspx?WeTrackedBy=1&Userid=" + UniqueID;
+                var httpClient = new HttpClient();
+                HttpResponseMessage responseGet = await httpClient.GetAsync(url);
+                if (responseGet.IsSuccessStatusCode)
                 {
-                    var deserializedWeTracked = JsonConvert.DeserializeObject<List<WeTrackedByViewModel>>(Details);
-                    for(int i=0; i < deserializedWeTracked.Count; i++)
+                    string Details = responseGet.Content.ReadAsStringAsync().Result;
+
+                    WeTrackedByListItems.Clear();
+                    if (Details != "[]")
                     {
-                        var dWeTracked = new WeTrackedByModels();
+                        var deserializedWeTracked = JsonConvert.DeserializeObject<List<WeTrackedByViewModel>>(Details);
+                        for(int i=0; i < deserializedWeTracked.Count; i++)
                         {
-                            dWeTracked.ID = i;
-                            dWeTracked.UserID = deserializedWeTracked[i].UserID;
-                            dWeTracked.FirstName = deserializedWeTracked[i].FirstName;
-                            dWeTracked.Mobile = deserializedWeTracked[i].Mobile;
-                            dWeTracked.LastName = deserializedWeTracked[i].LastName;
+                            var dWeTracked = new WeTrackedByModels();
+                            {
+                                dWeTracked.ID = i;
+                                dWeTracked.UserID = deserializedWeTracked[i].UserID;
+                                dWeTracked.FirstName = deserializedWeTracked[i].FirstName;
+                                dWeTracked.Mobile = deserializedWeTracked[i].Mobile;
+                                dWeTracked.LastName = deserializedWeTracked[i].LastName;
+                            }
+                            WeTrackedByListItems.Add(dWeTracked);
                         }
-                        WeTrackedByListItems.Add(dWeTracked);
                     }
                     var adapterForWeTrackedBy = new WeAreTrackedByViewAdapter(this, WeTrackedByListItems);
                     adapterForWeTrackedBy.NotifyDataSetChanged();
                     WeAreTrackedByList.Adapter = adapterForWeTrackedBy;
                     loading.Visibility = ViewStates.Gone;
                 }
+            }
+            catch (Exception)
+            {
+                loading.Visibility = ViewStates.Gone;
             }
         }
 
@@ -399,6 +420,7 @@ namespace Tracking
         protected override void OnDestroy()
         {
             base.OnDestroy();
+            WeAreTrackedByTimer.Stop();
         }
     }
 }

@@ -173,10 +173,19 @@ namespace Android.Content
         {
             var instance = (Android.App.Service)Activator.CreateInstance(service.ComponentType);
             Device.Services.Add(instance);
+            Device.Bound[connection] = instance;
             instance.OnCreate();
             var binder = instance.OnBind(service);
             Device.Ui.Enqueue(() => connection.OnServiceConnected(new ComponentName(service.ComponentType), binder));
             return true;
+        }
+
+        /// <summary>Unbinds the connection; its service, bound by no one else here, is destroyed.</summary>
+        public virtual void UnbindService(IServiceConnection connection)
+        {
+            if (!Device.Bound.Remove(connection, out var instance)) throw new ArgumentException("Service not registered: " + connection);
+            Device.Services.Remove(instance);
+            instance.OnDestroy();
         }
     }
 
@@ -437,10 +446,16 @@ namespace Android.App
     {
         public string Title { get; internal set; }
         public string Text { get; internal set; }
+        public int SmallIcon { get; internal set; }
     }
 
     public class NotificationManager : Java.Lang.Object
     {
-        public void Notify(int id, Notification notification) => Device.Notifications.Add(notification.Title + " / " + notification.Text);
+        /// <summary>Posts the notification; one without a small icon is refused, as Android refuses it.</summary>
+        public void Notify(int id, Notification notification)
+        {
+            if (notification.SmallIcon == 0) throw new ArgumentException("Invalid notification (no valid small icon)");
+            Device.Notifications.Add(notification.Title + " / " + notification.Text);
+        }
     }
 }

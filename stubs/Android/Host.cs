@@ -5,6 +5,8 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
 using System.Threading;
 using System.Xml.Linq;
@@ -107,7 +109,7 @@ namespace AndroidHost
             Ui?.Stop();
             App = app;
             Resources.Load(app);
-            Activities.Clear(); Dialogs.Clear(); Receivers.Clear();
+            Activities.Clear(); Created.Clear(); Dialogs.Clear(); Receivers.Clear(); Services.Clear(); Bound.Clear();
             Toasts.Clear(); Notifications.Clear(); HandedOn.Clear();
             Gps.Reset();
             Crash = null; ProcessEnded = false;
@@ -175,6 +177,7 @@ namespace AndroidHost
             var activity = (Activity)Activator.CreateInstance(intent.ComponentType);
             activity.Intent = intent;
             Activities.Add(activity);
+            Created.Add(activity);
             activity.PerformCreate();
             if (!Activities.Contains(activity)) return;
             activity.PerformStart();
@@ -213,10 +216,11 @@ namespace AndroidHost
                 if (filter.Actions.Contains(intent.Action)) Ui.Enqueue(() => receiver.OnReceive(Application, intent));
         }
 
-        /// <summary>Lets time pass for the app's timers: each running System.Timers.Timer held by a live activity or service fires once per interval.</summary>
+        /// <summary>Lets time pass for the app's timers: each running System.Timers.Timer held by an activity of this process
+        /// (a finished one too, as a timer runs until it is stopped) or a service fires once per interval.</summary>
         public static void PassTime(TimeSpan time)
         {
-            var holders = new List<object>(Activities);
+            var holders = new List<object>(Created);
             holders.AddRange(Services);
             foreach (var holder in holders)
                 for (var type = holder.GetType(); type != null && type != typeof(object); type = type.BaseType)
@@ -235,6 +239,31 @@ namespace AndroidHost
         }
 
         internal static readonly List<Service> Services = new List<Service>();
+        internal static readonly Dictionary<IServiceConnection, Service> Bound = new Dictionary<IServiceConnection, Service>();
+        /// <summary>Every activity created in this process, finished ones too.</summary>
+        static readonly List<Activity> Created = new List<Activity>();
+    }
+
+    /// <summary>The device's network: the app's requests go to the web API stand-in while the network switch is on,
+    /// and fail to connect while it is off.</summary>
+    public sealed class Network : IWebProxy
+    {
+        readonly Uri server;
+        static readonly Uri Off = Closed();
+        public Network(Uri server) { this.server = server; }
+        public ICredentials Credentials { get; set; }
+        public Uri GetProxy(Uri destination) => Device.NetworkOn ? server : Off;
+        public bool IsBypassed(Uri host) => false;
+
+        /// <summary>A loopback port that nothing listens on.</summary>
+        static Uri Closed()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return new Uri("http://127.0.0.1:" + port);
+        }
     }
 
     /// <summary>The app's resources: Tracking.Resource's ids, the resource files and the manifest embedded in the app.</summary>

@@ -87,6 +87,8 @@ namespace Android.Locations
             if (provider == null) throw new ArgumentException("invalid provider: null");
             Gps.Listeners.Add(listener);
         }
+
+        public void RemoveUpdates(ILocationListener listener) => Gps.Listeners.RemoveAll(l => l == listener);
     }
 
     public class Address : Java.Lang.Object

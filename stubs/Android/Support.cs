@@ -80,6 +80,7 @@ namespace Android.Support.V7.App
             public Builder SetContentTitle(string title) { notification.Title = title; return this; }
             public Builder SetContentText(string text) { notification.Text = text; return this; }
             public Builder SetContentInfo(string info) => this;
+            public Builder SetSmallIcon(int icon) { notification.SmallIcon = icon; return this; }
             public Notification Build() => notification;
         }
     }

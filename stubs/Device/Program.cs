@@ -24,7 +24,7 @@ static class Program
             else { Console.Error.WriteLine("usage: Device [--data DIR] [--sdk N] [--proxy URL]"); return 2; }
         }
         Device.UseDataFolder(Path.GetFullPath(data));
-        HttpClient.DefaultProxy = new WebProxy(proxy);
+        HttpClient.DefaultProxy = new Network(new Uri(proxy));
 
         Device.StartApp(Assembly.Load("Tracking"));
         Show();

@@ -59,6 +59,7 @@ namespace Tracking.Tests
             Assert.Equal("HomePageActivity", phone.Top);
             var user = Assert.Single(phone.Store.Users);
             Assert.Equal(("Ann", "Lee", "9000000001", "secret"), (user.FirstName, user.LastName, user.Mobile, user.Password));
+            Assert.Null(Assert.Single(StoredLogins(phone)).Password);
         }
 
         [Fact]
@@ -103,6 +104,8 @@ namespace Tracking.Tests
             Registered(phone, "9000000001", "secret");
             phone.LogIn("9000000001", "secret");
             Assert.Equal("HomePageActivity", phone.Top);
+            var login = Assert.Single(StoredLogins(phone));
+            Assert.Equal(("9000000001", null), (login.Mobile, login.Password));
             phone.Start();
             Assert.Equal("HomePageActivity", phone.Top);
         }
@@ -168,12 +171,21 @@ namespace Tracking.Tests
             Assert.Equal("HomePageActivity", phone.Top);
             Assert.True(phone.Shown("HometxtInternetError"));
             Assert.False(phone.Shown("HomeLocationError"));
+            phone.Wait(25);
+            Assert.Equal("HomePageActivity", phone.Top);
 
             Device.NetworkOn = true;
             Device.LocationOn = false;
             phone.Start();
             Assert.False(phone.Shown("HometxtInternetError"));
             Assert.True(phone.Shown("HomeLocationError"));
+        }
+
+        /// <summary>The login rows the app keeps in its database file.</summary>
+        static List<Tracking.Resources.Models.LoginModels> StoredLogins(Phone phone)
+        {
+            using var db = new SQLite.SQLiteConnection(Path.Combine(phone.Data, ".config", "cart1.db3"), true);
+            return db.Table<Tracking.Resources.Models.LoginModels>().ToList();
         }
 
         /// <summary>The rows the server answers for the home page texts.</summary>

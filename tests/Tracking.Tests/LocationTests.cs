@@ -90,6 +90,26 @@ namespace Tracking.Tests
         }
 
         [Fact]
+        public void TrackedUsersMapNotifiesStaysOpenWithoutNetworkAndItsTimerStopsOnBack()
+        {
+            using var phone = ViewTrackedUser().Check("chkRefresh");
+            phone.Server.Answer(new WebApi.Query("Request=1&P_UserID=" + UserId(phone, "9000000002") + "&Mobile=9000000001"));
+            phone.Wait(60);
+            Assert.Contains("Request / Are You accept Request.", Device.Notifications);
+
+            Device.NetworkOn = false;
+            phone.Wait(60).Check("radioLocationPath");
+            Assert.Equal("WeAreTrackingActivity", phone.Top);
+            Device.NetworkOn = true;
+
+            phone.Back();
+            Assert.Equal("WeTrackedByActivity", phone.Top);
+            int uploaded = Locations(phone).Count;
+            phone.Wait(60);
+            Assert.Equal(uploaded, Locations(phone).Count);
+        }
+
+        [Fact]
         public void DatePickerSetsFromAndToAndViewShowsTheRouteBetweenThem()
         {
             using var phone = new Phone().Start().SignUp("Ann", "Lee", "9000000001", "pw");
@@ -125,6 +145,22 @@ namespace Tracking.Tests
             var stored = Assert.Single(Locations(phone));
             Assert.Equal((Lat1 + 0.001, Lng1 + 0.001), (stored.Latitude, stored.Longitude));
             Assert.Contains("Yamunanagar, Haryana", stored.Address);
+
+            // Back from Whom To Track makes a new Home; the earlier one's GPS service stops with it.
+            phone.Tap("HomeWeAreTrackedByLayout").Back().Gps(Lat2, Lng2);
+            Assert.Equal(new[] { (Lat1 + 0.001, Lng1 + 0.001), (Lat2, Lng2) }, Locations(phone).Select(l => (l.Latitude, l.Longitude)).ToArray());
+        }
+
+        [Fact]
+        public void Android5HomeAndMyLocationOpenWithLocationOff()
+        {
+            using var phone = new Phone(22).Start();
+            Device.LocationOn = false;
+            phone.SignUp("Ann", "Lee", "9000000001", "pw");
+            Assert.True(phone.Shown("HomeLocationError"));
+
+            phone.Tap("HomeCurrentLocationLayout");
+            Assert.Equal("WeAreTrackingActivity", phone.Top);
         }
 
         [Fact]

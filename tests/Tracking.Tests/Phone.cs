@@ -16,7 +16,7 @@ namespace Tracking.Tests
 
         public Phone(int sdk = 28)
         {
-            HttpClient.DefaultProxy = new WebProxy(Server.BaseAddress);
+            HttpClient.DefaultProxy = new Network(Server.BaseAddress);
             Device.UseDataFolder(Data);
             Device.SdkInt = sdk;
             Device.LocationOn = true;

@@ -73,6 +73,10 @@ namespace Tracking.Tests
             var left = Assert.Single(phone.Store.TrackingRequests);
             Assert.Equal((Id(phone, Ann), Id(phone, Cat)), (left.P_UserID, left.C_UserID));
             Assert.Equal(new[] { "Cat Fox" }, Column(Requests, "txtName"));
+
+            phone.Row(Requests, 0, "buttondelete").Button("Yes");
+            Assert.Empty(phone.Store.TrackingRequests);
+            Assert.Empty(Column(Requests, "txtName"));
         }
 
         [Fact]
@@ -165,6 +169,11 @@ namespace Tracking.Tests
             Assert.Equal("[]", Ask(phone, "WeAreTracking=1&Userid=" + Id(phone, Ann)));
             Assert.Equal(Id(phone, Cat), Assert.Single(phone.Store.TrackingRequests).P_UserID);
             Assert.Equal(new[] { "Cat Fox" }, Column(Trackers, "txtName"));
+
+            phone.Row(Trackers, 0, "menuDelete").Button("Yes");
+            Assert.Empty(phone.Store.TrackingRequests);
+            Assert.Empty(Column(Trackers, "txtName"));
+            Assert.False(phone.Shown("loading"));
         }
 
         [Fact]
@@ -185,6 +194,54 @@ namespace Tracking.Tests
             Assert.Equal(new[] { "Cat Fox" }, Column(Trackers, "txtName"));
             Assert.Equal("1", phone.Text("btnNotification"));
             Assert.Contains("Request / Are You accept Request.", Device.Notifications);
+        }
+
+        [Fact]
+        public void TrackingScreensStayOpenWithoutNetworkAndKeepWhatTheyShow()
+        {
+            using var phone = Users(Bob, Ann);
+            phone.Tap("HomeWeAreTrackedByLayout");
+            Add(phone, Bob);
+
+            Device.NetworkOn = false;
+            phone.Tap("btnrefersh").Wait(50);
+            phone.Row(Requests, 0, "buttondelete").Button("Yes");
+            phone.Type("txtWhomAddMobileNumber", Cat).Tap("btnOTPSend");
+            Assert.Equal("NewWeAreTrackingActivity", phone.Top);
+            Assert.Equal(new[] { "Bob Ray" }, Column(Requests, "txtName"));
+            Assert.False(phone.Shown("Trackingloading"));
+            Device.NetworkOn = true;
+
+            SwitchTo(phone, Bob);
+            phone.Tap("btnNotification");
+            Device.NetworkOn = false;
+            phone.Row(Notices, 0, "AcceptBtn");
+            Assert.Equal("NewHomeActivity", phone.Top);
+            Assert.False(phone.Shown("loading"));
+            Assert.Null(Assert.Single(phone.Store.TrackingRequests).IsAuthorized);
+
+            phone.Tap("btnNotification").Menu("Who Tracked Me");
+            phone.Tap("fab").Wait(60);
+            Assert.Equal("WeTrackedByActivity", phone.Top);
+        }
+
+        [Fact]
+        public void WhomToTrackAndWhoTrackedMeStopTheirTimersWhenLeft()
+        {
+            using var phone = Users(Bob, Ann);
+            AsksToTrack(phone, Bob, Ann);
+
+            phone.Tap("HomeWeAreTrackedByLayout").Menu("Contact Us");
+            Assert.Equal("ContactUsActivity", phone.Top);
+            Device.Notifications.Clear();
+            phone.Wait(50);
+            Assert.Empty(Device.Notifications);
+
+            phone.Menu("Home").Tap("HomeWeAreTrackingLayout").Menu("Terms-Conditions");
+            Assert.Equal("TermsConditionActivity", phone.Top);
+            Device.Notifications.Clear();
+            phone.Wait(60);
+            Assert.Empty(Device.Notifications);
         }
 
         // ---- setup through the app

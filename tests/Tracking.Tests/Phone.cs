@@ -1,4 +1,3 @@
-using System.Net;
 using AndroidHost;
 using WebApi;
 using Xunit;

@@ -172,7 +172,6 @@ namespace Android.Content
         public virtual bool BindService(Intent service, IServiceConnection connection, Bind flags)
         {
             var instance = (Android.App.Service)Activator.CreateInstance(service.ComponentType);
-            Device.Services.Add(instance);
             Device.Bound[connection] = instance;
             instance.OnCreate();
             var binder = instance.OnBind(service);
@@ -184,7 +183,6 @@ namespace Android.Content
         public virtual void UnbindService(IServiceConnection connection)
         {
             if (!Device.Bound.Remove(connection, out var instance)) throw new ArgumentException("Service not registered: " + connection);
-            Device.Services.Remove(instance);
             instance.OnDestroy();
         }
     }

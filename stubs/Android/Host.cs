@@ -109,7 +109,7 @@ namespace AndroidHost
             Ui?.Stop();
             App = app;
             Resources.Load(app);
-            Activities.Clear(); Created.Clear(); Dialogs.Clear(); Receivers.Clear(); Services.Clear(); Bound.Clear();
+            Activities.Clear(); Created.Clear(); Dialogs.Clear(); Receivers.Clear(); Bound.Clear();
             Toasts.Clear(); Notifications.Clear(); HandedOn.Clear();
             Gps.Reset();
             Crash = null; ProcessEnded = false;
@@ -221,7 +221,7 @@ namespace AndroidHost
         public static void PassTime(TimeSpan time)
         {
             var holders = new List<object>(Created);
-            holders.AddRange(Services);
+            holders.AddRange(Bound.Values);
             foreach (var holder in holders)
                 for (var type = holder.GetType(); type != null && type != typeof(object); type = type.BaseType)
                     foreach (var field in type.GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.DeclaredOnly))
@@ -238,7 +238,7 @@ namespace AndroidHost
             if (timer.Enabled) timerCallback.Invoke(timer, new[] { timerCookie.GetValue(timer) });
         }
 
-        internal static readonly List<Service> Services = new List<Service>();
+        /// <summary>The services bound by the app, by their connection.</summary>
         internal static readonly Dictionary<IServiceConnection, Service> Bound = new Dictionary<IServiceConnection, Service>();
         /// <summary>Every activity created in this process, finished ones too.</summary>
         static readonly List<Activity> Created = new List<Activity>();

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace Tracking.Tests
 {
-    /// <summary>The login screen's links, sign up, log in, and Home's texts and warnings (DESIGN jobs 2-5).</summary>
+    /// <summary>The login screen's links, sign up, log in, and Home's texts and warnings.</summary>
     public class AccountTests
     {
         const string NotRegistered = "This Number is not reistered, Please Sign Up.";

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Tracking.Tests
 {
-    /// <summary>Drawer menus, the bell, Back, Logout, Contact Us, Terms-Conditions, Subscription, the Map screen and the current activity (jobs 11-15).</summary>
+    /// <summary>Drawer menus, the bell, Back, Logout, Contact Us, Terms-Conditions, Subscription, the Map screen and the current activity.</summary>
     public class MenuTests
     {
         const string StoreLink = "https://play.google.com/store/apps/details?id=com.Trackings.Tracking";

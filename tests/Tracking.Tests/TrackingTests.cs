@@ -8,7 +8,7 @@ using Xunit;
 namespace Tracking.Tests
 {
     /// <summary>
-    /// Tracking between users (DESIGN jobs 6-8): Whom To Track, Notifications, Who Tracked Me. The users share one
+    /// Tracking between users: Whom To Track, Notifications, Who Tracked Me. The users share one
     /// phone by logging out and in; what another user does while a screen is open comes from that user's own phone,
     /// i.e. the request that user's app sends to the same web API.
     /// </summary>

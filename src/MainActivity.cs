@@ -20,7 +20,7 @@ using Android.Telephony;
 using Android.Content.Res;
 using Android.Content.PM;
 using System.Collections.Generic;
-using Android.DRM;
+using Android.Drm;
 
 using Plugin.CurrentActivity;
 using Plugin.Permissions;

@@ -1,6 +1,6 @@
 // Stand-in for namespaces of Mono.Android and Google Play Services that the app imports and uses nothing from:
 // one internal marker type each, so that their using lines compile.
-namespace Android.DRM { internal static class Marker { } }
+namespace Android.Drm { internal static class Marker { } }
 namespace Android.Telephony { internal static class Marker { } }
 namespace Android.Telephony.Gsm { internal static class Marker { } }
 namespace Android.Database { internal static class Marker { } }

@@ -192,7 +192,7 @@ namespace Tracking
 
         private async void LocationPermission()
         {
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+            if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M)
             {
                 await StartListening();
             }
@@ -566,7 +566,7 @@ namespace Tracking
             RunOnUiThread(() =>
             {
                 RegularCheckNotification();
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 23)
+                if (Android.OS.Build.VERSION.SdkInt >= BuildVersionCodes.M)
                 {
                     BackGroundProcessMethod();
                 }

@@ -330,13 +330,9 @@ namespace Tracking
                     var response = result.Content.ReadAsStringAsync().Result;
 
 
-                    string rs = ((Object)response).ToString();
-
-
-
                     if (response != "[]")
                     {
-                        if (rs == "E")
+                        if (response == "E")
                         {
                             AlertDialog.Builder alertbox = new AlertDialog.Builder(this);
                             AlertDialog alert = alertbox.Create();
@@ -606,13 +602,9 @@ namespace Tracking
                     var response = result.Content.ReadAsStringAsync().Result;
 
 
-                    string rs = ((Object)response).ToString();
-
-
-
                     if (response != "")
                     {
-                        if (rs == "E")
+                        if (response == "E")
                         {
                             AlertDialog.Builder alertbox = new AlertDialog.Builder(this);
                             AlertDialog alert = alertbox.Create();

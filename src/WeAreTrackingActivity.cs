@@ -249,7 +249,7 @@ namespace Tracking
             }
             catch (Exception ex)
             {
-                Toast.MakeText(this, string.Concat(ex), ToastLength.Short).Show();
+                Toast.MakeText(this, ex + "", ToastLength.Short).Show();
             }
         }
         void radioButton_OnClick(object sender, EventArgs v)
@@ -536,7 +536,7 @@ namespace Tracking
             }
             catch (Exception ex)
             {
-                Toast.MakeText(this, string.Concat(ex), ToastLength.Short).Show();
+                Toast.MakeText(this, ex + "", ToastLength.Short).Show();
             }
         }
         private async void GetUserLocationDetails()

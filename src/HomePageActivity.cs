@@ -99,9 +99,9 @@ namespace Tracking
             //Table Create
             string dbPath1 = System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
             using var db1 = new SQLiteConnection(dbPath1);
-            var t1 = db1.CreateTable<MobileTrackingModels>();
-            var t2 = db1.CreateTable<MainLayoutModels>();
-            var t3 = db1.CreateTable<NewLatLngs>();
+            db1.CreateTable<MobileTrackingModels>();
+            db1.CreateTable<MainLayoutModels>();
+            db1.CreateTable<NewLatLngs>();
 
             var toolbar = FindViewById<Android.Support.V7.Widget.Toolbar>(Resource.Id.toolbar);
             SetSupportActionBar(toolbar);
@@ -893,7 +893,7 @@ namespace Tracking
                 DateTime = DateTime.Now.ToString("yyyyMMddHHmmss"),
                 Address = currentAddress
             };
-            int pRecords = db.Insert(p);
+            db.Insert(p);
             saverecord = 1;
             recordAvailable = true;
             Toast.MakeText(this, "Location Saved in Memory", ToastLength.Short).Show();

@@ -93,7 +93,7 @@ namespace Tracking
             var dpPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
             var db = Path.Combine(dpPath, "cart1.db3");
             using var g3 = new SQLiteConnection(db, true);
-            var a3 = g3.CreateTable<LoginModels>();
+            g3.CreateTable<LoginModels>();
             // Set our view from the "Login_Main" layout resource
             SetContentView(Resource.Layout.Login_Main);
 

@@ -77,7 +77,7 @@ namespace Tracking
             using var Conn = new SQLiteConnection(dpPath);
             // CreateTable makes the table if it does not exist, so GetLocationData can query it on
             // first run.
-            var handle1 = Conn.CreateTable<LocationModels>();
+            Conn.CreateTable<LocationModels>();
 
             if (navigationView != null)
             {

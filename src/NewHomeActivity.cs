@@ -181,7 +181,6 @@ namespace Tracking
                 if (responsea.IsSuccessStatusCode)
                 {
                     var contenta = responsea.Content.ReadAsStringAsync().Result;
-                    var NMessage = contenta.ToString();
 
                     WeTrackedByList();
                 }
@@ -233,7 +232,6 @@ namespace Tracking
                 if (responsea.IsSuccessStatusCode)
                 {
                     var contenta = responsea.Content.ReadAsStringAsync().Result;
-                    var NMessage = contenta.ToString();
                 }
 
                 WeTrackedByList();
@@ -260,7 +258,6 @@ namespace Tracking
                 if (responsea.IsSuccessStatusCode)
                 {
                     var contenta = responsea.Content.ReadAsStringAsync().Result;
-                    var NMessage = contenta.ToString();
 
                     WeTrackedByList();
                 }

@@ -99,22 +99,22 @@ namespace Tracking
         {
             // Menu items are matched by their title text, so renaming an item in nav_menu without
             // changing these strings silently breaks its branch.
-            var  itemtext = e.MenuItem;
-            string item=itemtext.ToString();
-            if (item == "Who Tracked Me")
+            var  menuItem = e.MenuItem;
+            string itemText=menuItem.ToString();
+            if (itemText == "Who Tracked Me")
             {
                 Intent intent = new Intent(this, typeof(WeTrackedByActivity));
                 intent.PutExtra("UniqueID", UniqueID);
                 StartActivity(intent);
             }
-            else if (item == "Whom To Track")
+            else if (itemText == "Whom To Track")
             {
                 Intent intent = new Intent(this, typeof(NewWeAreTrackingActivity));
                 intent.PutExtra("UniqueID", UniqueID);
                 intent.PutExtra("MobileNumber", UMobileNumber);
                 StartActivity(intent);
             }
-            else if (item == "My Location")
+            else if (itemText == "My Location")
             {
                 Intent intent = new Intent(this, typeof(WeAreTrackingActivity));
                 intent.PutExtra("UniqueID", UniqueID);
@@ -122,23 +122,23 @@ namespace Tracking
                 intent.PutExtra("Self", "Self");
                 StartActivity(intent);
             }
-            else if (item == "Buy Package")
+            else if (itemText == "Buy Package")
             {
                 // Items that do not leave this screen flip their checked state and close the
                 // drawer.
-                itemtext.SetChecked(!itemtext.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
                 drawerLayout.CloseDrawers();
             }
-            else if (item == "Home")
+            else if (itemText == "Home")
             {
                 // Same as Back: clears the task and restarts at HomePageActivity.
                 FinishAffinity();
                 Intent mainIntent = new Intent(this, typeof(HomePageActivity));
                 StartActivity(mainIntent);
             }
-            else if (item == "Share App")
+            else if (itemText == "Share App")
             {
-                itemtext.SetChecked(!itemtext.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
                 drawerLayout.CloseDrawers();
                 Intent sendIntent = new Intent();
                 sendIntent.SetAction(Intent.ActionSend);
@@ -146,27 +146,27 @@ namespace Tracking
                 sendIntent.SetType("text/plain");
                 StartActivity(sendIntent);
             }
-            else if (item == "Contact Us")
+            else if (itemText == "Contact Us")
             {
-                itemtext.SetChecked(!itemtext.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
                 drawerLayout.CloseDrawers();
             }
 
-            else if (item == "Rate App")
+            else if (itemText == "Rate App")
             {
-                itemtext.SetChecked(!itemtext.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
                 drawerLayout.CloseDrawers();
                 RateApp();
             }
-            else if (item == "Terms-Conditions")
+            else if (itemText == "Terms-Conditions")
             {
                 Intent intent = new Intent(this, typeof(TermsConditionActivity));
                 StartActivity(intent);
             }
-            else if (item == "About Us")
+            else if (itemText == "About Us")
             {
             }
-            else if (item == "Logout")
+            else if (itemText == "Logout")
             {
                 // The database file lives in the app's ApplicationData folder; its name must match the
                 // one used by the code that writes the login data.
@@ -188,7 +188,7 @@ namespace Tracking
             }
             else
             {
-                itemtext.SetChecked(!itemtext.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
                 drawerLayout.CloseDrawers();
             }
         }

@@ -460,7 +460,7 @@ namespace Tracking
             string dbPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
             using var db = new SQLiteConnection(dbPath);
             TableQuery<LoginModels> table = db.Table<LoginModels>();
-            List<LoginModels> pPlayers = table.Select(values => new LoginModels
+            List<LoginModels> logins = table.Select(values => new LoginModels
             {
                 ID = values.ID,
                 UserID = values.UserID,
@@ -469,9 +469,9 @@ namespace Tracking
                 Mobile = values.Mobile,
                 Password = values.Password
             }).ToList();
-            if (pPlayers.Count > 0)
+            if (logins.Count > 0)
             {
-                foreach (var item in pPlayers)
+                foreach (var item in logins)
                 {
                     LoginModels p = new LoginModels()
                     {
@@ -840,7 +840,7 @@ namespace Tracking
             string dbPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
             using var db = new SQLiteConnection(dbPath);
             TableQuery<NewLatLngs> table = db.Table<NewLatLngs>();
-            List<NewLatLngs> pPlayers = table.Select(values => new NewLatLngs
+            List<NewLatLngs> savedLocations = table.Select(values => new NewLatLngs
             {
                 ID = values.ID,
                 Latitude = values.Latitude,
@@ -849,11 +849,11 @@ namespace Tracking
                 Address = values.Address
 
             }).ToList();
-            if (pPlayers.Count > 0)
+            if (savedLocations.Count > 0)
             {
                 try
                 {
-                    foreach (var item in pPlayers)
+                    foreach (var item in savedLocations)
                     {
                         NewLatLngs p = new NewLatLngs()
                         {

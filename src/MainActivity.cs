@@ -92,8 +92,8 @@ namespace Tracking
 
             var dpPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
             var db = Path.Combine(dpPath, "cart1.db3");
-            using var g3 = new SQLiteConnection(db, true);
-            g3.CreateTable<LoginModels>();
+            using var da = new SQLiteConnection(db, true);
+            da.CreateTable<LoginModels>();
             // Set our view from the "Login_Main" layout resource
             SetContentView(Resource.Layout.Login_Main);
 
@@ -320,7 +320,7 @@ namespace Tracking
                 var dpPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
                 var db = Path.Combine(dpPath, "cart1.db3");
 
-                using var da2 = new SQLiteConnection(db, true);
+                using var da = new SQLiteConnection(db, true);
 
                 string Url = "http://mireto.example/webapi.aspx?login=login&Password=" + System.Uri.EscapeDataString(LoginTxtPassword.Text ?? "") + "&Mobile=" + System.Uri.EscapeDataString(LoginTxtMobileNumber.Text ?? "");
                 HttpClient client = new HttpClient();
@@ -378,7 +378,7 @@ namespace Tracking
                                     Mobile = LoginTxtMobileNumber.Text,
                                     AddedDate = "123"
                                 };
-                                da2.Insert(lm);
+                                da.Insert(lm);
 
                             }
                             GoToNextPage();
@@ -510,8 +510,8 @@ namespace Tracking
             using var da = new SQLiteConnection(db, true);
 
 
-            var products2 = da.Table<LoginModels>();
-            var p3 = products2.Select(values => new LoginModels
+            var table = da.Table<LoginModels>();
+            var logins = table.Select(values => new LoginModels
             {
                 ID = values.ID,
                 UserID = values.UserID,
@@ -522,7 +522,7 @@ namespace Tracking
             }).ToList();
 
 
-            if (p3.Count > 0)
+            if (logins.Count > 0)
             {
                 GoToNextPage();
             }

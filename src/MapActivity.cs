@@ -124,13 +124,13 @@ namespace Tracking
             {
                 foreach (var ditem in result)
                 {
-                    WeAreTrackingUserDetailsModels ii = new WeAreTrackingUserDetailsModels
+                    WeAreTrackingUserDetailsModels dataShow = new WeAreTrackingUserDetailsModels
                     {
                         ID = ditem.ID,
                         Latitude = ditem.latitude,
                         Longitude = ditem.longitude,
                     };
-                    CurrentUserPosition.Add(ii);
+                    CurrentUserPosition.Add(dataShow);
                 }
                 UpdateMapView();
             }
@@ -227,9 +227,9 @@ namespace Tracking
         void OnNavigationItemSelected(object sender, NavigationView.NavigationItemSelectedEventArgs e)
         {
 
-            var Mio = e.MenuItem;
-            var dddd = Mio.ToString();
-            if (dddd == "Who Tracked Me")
+            var menuItem = e.MenuItem;
+            var menuTitle = menuItem.ToString();
+            if (menuTitle == "Who Tracked Me")
             {
                 // The timer is stopped before leaving for another page; nothing shown here
                 // restarts it when the user returns.
@@ -240,46 +240,46 @@ namespace Tracking
                 // which section to open.
                 i.PutExtra("WTM", "WTM");
                 StartActivity(i);
-                Mio.SetChecked(!Mio.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
 
                 drawerLayout.CloseDrawers();
             }
-            else if (dddd == "My Tracking Mobile")
+            else if (menuTitle == "My Tracking Mobile")
             {
                 LocationUpdateTimer.Stop();
 
                 Intent i = new Intent(this, typeof(HomePageActivity));
                 i.PutExtra("MTM", "MTM");
                 StartActivity(i);
-                Mio.SetChecked(!Mio.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
 
                 drawerLayout.CloseDrawers();
             }
-            else if (dddd == "Subscription")
+            else if (menuTitle == "Subscription")
             {
                 LocationUpdateTimer.Stop();
                 Intent i = new Intent(this, typeof(HomePageActivity));
                 i.PutExtra("SUBS", "SUBS");
                 StartActivity(i);
-                Mio.SetChecked(!Mio.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
 
                 drawerLayout.CloseDrawers();
             }
-            else if (dddd == "Home")
+            else if (menuTitle == "Home")
             {
                 LocationUpdateTimer.Stop();
 
                 Intent i = new Intent(this, typeof(HomePageActivity));
                 i.PutExtra("HOME", "HOME");
                 StartActivity(i);
-                Mio.SetChecked(!Mio.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
 
                 drawerLayout.CloseDrawers();
             }
-            else if (dddd == "Share App")
+            else if (menuTitle == "Share App")
             {
 
-                Mio.SetChecked(!Mio.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
 
                 drawerLayout.CloseDrawers();
                 // Implicit ACTION_SEND with text/plain lets the system offer any app that accepts
@@ -290,55 +290,55 @@ namespace Tracking
                 i.SetType("text/plain");
                 this.StartActivity(i);
             }
-            else if (dddd == "Contact Us")
+            else if (menuTitle == "Contact Us")
             {
 
-                Mio.SetChecked(!Mio.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
 
                 drawerLayout.CloseDrawers();
             }
-            else if (dddd == "Rate App")
+            else if (menuTitle == "Rate App")
             {
 
-                Mio.SetChecked(!Mio.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
 
                 drawerLayout.CloseDrawers();
             }
-            else if (dddd == "Terms-Conditions")
+            else if (menuTitle == "Terms-Conditions")
             {
 
-                Mio.SetChecked(!Mio.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
 
                 drawerLayout.CloseDrawers();
             }
-            else if (dddd == "About Us")
+            else if (menuTitle == "About Us")
             {
                 
                 LocationUpdateTimer.Stop();
                 Intent i = new Intent(this, typeof(HomePageActivity));
                 i.PutExtra("ABTUS", "ABTUS");
                 StartActivity(i);
-                Mio.SetChecked(!Mio.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
 
                 drawerLayout.CloseDrawers();
             }
-            else if (dddd == "Logout")
+            else if (menuTitle == "Logout")
             {
 
                 // Logout stops refreshes, then drops the login and tracking tables so no stored
                 // session survives, and returns to MainActivity.
                 LocationUpdateTimer.Stop();
-                Mio.SetChecked(!Mio.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
 
                 drawerLayout.CloseDrawers();
                 string dpPath = Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData), "cart1.db3");
-                var handle1 = new SQLiteConnection(dpPath);
+                var Conn = new SQLiteConnection(dpPath);
                 // sqlite-net drops a table only if it exists, so the second drop of the same table
                 // does nothing.
-                handle1.DropTable<LoginModels>();
-                handle1.DropTable<LoginModels>();
-                handle1.DropTable<MobileTrackingModels>();
-                handle1.Dispose();
+                Conn.DropTable<LoginModels>();
+                Conn.DropTable<LoginModels>();
+                Conn.DropTable<MobileTrackingModels>();
+                Conn.Dispose();
                 Intent i = new Intent(this, typeof(MainActivity));
                 StartActivity(i);
 
@@ -346,7 +346,7 @@ namespace Tracking
             }
             else
             {
-                Mio.SetChecked(!Mio.IsChecked);
+                menuItem.SetChecked(!menuItem.IsChecked);
 
                 drawerLayout.CloseDrawers();
             }

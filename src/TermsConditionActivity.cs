@@ -97,21 +97,21 @@ namespace Tracking
 
             // Items are matched by their title text. Renaming a title in the menu resource
             // silently sends that item to the final else branch.
-            string test1 = item.ToString();
-            if (test1 == "Who Tracked Me")
+            string itemText = item.ToString();
+            if (itemText == "Who Tracked Me")
             {
                 Intent intent3 = new Intent(this, typeof(WeTrackedByActivity));
                 intent3.PutExtra("UniqueID", UniqueID);
                 StartActivity(intent3);
             }
-            else if (test1 == "Whom To Track")
+            else if (itemText == "Whom To Track")
             {
                 Intent intent3 = new Intent(this, typeof(NewWeAreTrackingActivity));
                 intent3.PutExtra("UniqueID", UniqueID);
                 intent3.PutExtra("MobileNumber", UMobileNumber);
                 StartActivity(intent3);
             }
-            else if (test1 == "My Location")
+            else if (itemText == "My Location")
             {
                 Intent intent3 = new Intent(this, typeof(WeAreTrackingActivity));
                 intent3.PutExtra("UniqueID", UniqueID);
@@ -119,19 +119,19 @@ namespace Tracking
                 intent3.PutExtra("Self", "Self");
                 StartActivity(intent3);
             }
-            else if (test1 == "Buy Package")
+            else if (itemText == "Buy Package")
             {
                 // This item only toggles its check state and closes the drawer; no screen is
                 // opened.
                 item.SetChecked(!item.IsChecked);
                 drawerLayout.CloseDrawers();
             }
-            else if (test1 == "Home")
+            else if (itemText == "Home")
             {
                 Intent intent3 = new Intent(this, typeof(HomePageActivity));
                 StartActivity(intent3);
             }
-            else if (test1 == "Share App")
+            else if (itemText == "Share App")
             {
                 item.SetChecked(!item.IsChecked);
                 drawerLayout.CloseDrawers();
@@ -142,26 +142,26 @@ namespace Tracking
                 shareIntent.SetType("text/plain");
                 StartActivity(shareIntent);
             }
-            else if (test1 == "Contact Us")
+            else if (itemText == "Contact Us")
             {
                 Intent intent3 = new Intent(this, typeof(ContactUsActivity));
                 StartActivity(intent3);
             }
-            else if (test1 == "Rate App")
+            else if (itemText == "Rate App")
             {
                 item.SetChecked(!item.IsChecked);
                 drawerLayout.CloseDrawers();
                 RateApp();
             }
-            else if (test1 == "Terms-Conditions")
+            else if (itemText == "Terms-Conditions")
             {
                 item.SetChecked(!item.IsChecked);
                 drawerLayout.CloseDrawers();
             }
-            else if (test1 == "About Us")
+            else if (itemText == "About Us")
             {
             }
-            else if (test1 == "Logout")
+            else if (itemText == "Logout")
             {
                 // Logout deletes the stored login and tracking tables from the local database
                 // file. Later code must recreate them before reading.

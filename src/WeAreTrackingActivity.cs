@@ -211,13 +211,13 @@ namespace Tracking
                     Current_latitude = position.Latitude.ToString(); //Store the current latitude
                     Current_longitude = position.Longitude.ToString();//Store the current longitude
                     currentAddress = "Not Found";
-                    WeAreTrackingLatLng xyz = new WeAreTrackingLatLng
+                    WeAreTrackingLatLng dataShow = new WeAreTrackingLatLng
                     {
                         ID = recordCnt,
                         Latitude = Current_latitude,
                         Longitude = Current_longitude
                     };
-                    UpdatedCurrentUserPosition.Add(xyz);
+                    UpdatedCurrentUserPosition.Add(dataShow);
                     recordCnt++;
                     if (myStatus) //if my current location
                     {
@@ -829,13 +829,13 @@ namespace Tracking
             Current_latitude = intent.GetStringExtra("Latitude");
             Current_longitude = intent.GetStringExtra("Longitude");
             currentAddress = intent.GetStringExtra("Address");
-            WeAreTrackingLatLng xyz = new WeAreTrackingLatLng
+            WeAreTrackingLatLng dataShow = new WeAreTrackingLatLng
             {
                 ID = recordCnt,
                 Latitude = Current_latitude,
                 Longitude = Current_longitude
             };
-            UpdatedCurrentUserPosition.Add(xyz);
+            UpdatedCurrentUserPosition.Add(dataShow);
             recordCnt++;
             if (myStatus) //if my current location
             {

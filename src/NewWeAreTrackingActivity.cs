@@ -448,10 +448,10 @@ namespace Tracking
                     break;
                 case "Contact Us":
                     this.FinishAffinity();
-                    var MainActivity1 = new Intent(this, typeof(ContactUsActivity));
-                    MainActivity1.PutExtra("UniqueID", UniqueID);
-                    MainActivity1.PutExtra("MobileNumber", UMobileNumber);
-                    StartActivity(MainActivity1);
+                    var ContactActivity = new Intent(this, typeof(ContactUsActivity));
+                    ContactActivity.PutExtra("UniqueID", UniqueID);
+                    ContactActivity.PutExtra("MobileNumber", UMobileNumber);
+                    StartActivity(ContactActivity);
                     break;
                 case "Rate App":
                     menuItem.SetChecked(!menuItem.IsChecked);

@@ -11,12 +11,12 @@ namespace Tracking
 {
     public class NotificationViewAdapter : BaseAdapter
     {
-        NewHomeActivity homePageActivity;
+        NewHomeActivity newHomeActivity;
         List<ReceiveNotificationModels> notificationList;
         List<WeTrackedByModels> WeTrackedByListItems;
-        public NotificationViewAdapter(NewHomeActivity homePageActivity, List<ReceiveNotificationModels> notificationList, List<WeTrackedByModels> wetracked)
+        public NotificationViewAdapter(NewHomeActivity newHomeActivity, List<ReceiveNotificationModels> notificationList, List<WeTrackedByModels> wetracked)
         {
-            this.homePageActivity = homePageActivity;
+            this.newHomeActivity = newHomeActivity;
             this.notificationList = notificationList;
             this.WeTrackedByListItems = wetracked;
         }
@@ -106,11 +106,11 @@ namespace Tracking
                 }
                 btnSendAccept.Click += (sender, es) =>
                 {
-                    homePageActivity.SendAcceptRequest(sidd);
+                    newHomeActivity.SendAcceptRequest(sidd);
                 };
                 btnSendReject.Click += (sender, es) =>
                 {
-                    homePageActivity.SendRejectedRequest(sidd);
+                    newHomeActivity.SendRejectedRequest(sidd);
                 };
             }
 

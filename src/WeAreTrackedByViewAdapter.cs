@@ -15,11 +15,11 @@ namespace Tracking
     /// </summary>
     public class WeAreTrackedByViewAdapter : BaseAdapter
     {
-        WeTrackedByActivity homePageActivity;
+        WeTrackedByActivity weTrackedByActivity;
         List<WeTrackedByModels> weTrackedByListItems;
-        public WeAreTrackedByViewAdapter(WeTrackedByActivity homePageActivity, List<WeTrackedByModels> weTrackedByListItems)
+        public WeAreTrackedByViewAdapter(WeTrackedByActivity weTrackedByActivity, List<WeTrackedByModels> weTrackedByListItems)
         {
-            this.homePageActivity = homePageActivity;
+            this.weTrackedByActivity = weTrackedByActivity;
             this.weTrackedByListItems = weTrackedByListItems;
         }
         public override int Count
@@ -50,7 +50,7 @@ namespace Tracking
                 TextView ID = view.FindViewById<TextView>(Resource.Id.txtID);
                 LinearLayout BtnDelete = view.FindViewById<LinearLayout>(Resource.Id.menuDelete);
                 TextView UserID = view.FindViewById<TextView>(Resource.Id.txtUserID);
-                view.Tag = new Resources.ViewHolders.WeAreTrackingMobileViewHolder() { ID = ID, Name = Name, Mobile = Mobile, UserID = UserID };
+                view.Tag = new Resources.ViewHolders.WeAreTrackedByViewHolder() { ID = ID, Name = Name, Mobile = Mobile, UserID = UserID };
                 // ID and UserID sit in hidden views so the holder carries them without showing
                 // them.
                 UserID.Visibility = ViewStates.Gone;
@@ -58,7 +58,7 @@ namespace Tracking
                 View rowView = view;
                 BtnDelete.Click += (sender, es) =>
                 {
-                    AlertDialog.Builder alertDiag = new AlertDialog.Builder(homePageActivity);
+                    AlertDialog.Builder alertDiag = new AlertDialog.Builder(weTrackedByActivity);
                     Android.App.AlertDialog alert = alertDiag.Create();
                     alert.SetTitle("Location Tracking");
                     alert.SetMessage("Are You sure want to delete ?");
@@ -68,8 +68,8 @@ namespace Tracking
                         // The holder is read when Yes is tapped. A recycled row has since been
                         // rebound, so this gives the follower currently shown, not the one present
                         // at inflation.
-                        var currentHolder = (Resources.ViewHolders.WeAreTrackingMobileViewHolder)rowView.Tag;
-                        homePageActivity.WeAreTrackedByUserDelete(currentHolder.Mobile.Text);
+                        var currentHolder = (Resources.ViewHolders.WeAreTrackedByViewHolder)rowView.Tag;
+                        weTrackedByActivity.WeAreTrackedByUserDelete(currentHolder.Mobile.Text);
                     });
                     alert.SetButton2("No", (c, ev) =>
                     {
@@ -78,7 +78,7 @@ namespace Tracking
                     alert.Show();
                 };
             }
-            var holder = (Resources.ViewHolders.WeAreTrackingMobileViewHolder)view.Tag;
+            var holder = (Resources.ViewHolders.WeAreTrackedByViewHolder)view.Tag;
             holder.ID.Text = weTrackedByListItems[position].ID.ToString();
             // The name is first and last joined by one space, e.g. "Ann" and "Lee" give "Ann Lee".
             // An empty part leaves a leading or trailing space.

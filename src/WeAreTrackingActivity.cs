@@ -81,8 +81,8 @@ namespace Tracking
             if (checkingSelf == "Self")
             {
                 this.FinishAffinity();
-                Intent WeTrackedByPage = new Intent(this, typeof(HomePageActivity));
-                StartActivity(WeTrackedByPage);
+                Intent homePage = new Intent(this, typeof(HomePageActivity));
+                StartActivity(homePage);
             }
             else
             {
@@ -683,9 +683,9 @@ namespace Tracking
                     UpdatedCurrentUserPosition.Clear();
                     UpdateUserLocationDetailsTimer.Stop();
                     this.FinishAffinity();
-                    Intent WhatsNewPage = new Intent(this, typeof(NewWeAreTrackingActivity));
-                    WhatsNewPage.PutExtra("UniqueID", UniqueID);
-                    StartActivity(WhatsNewPage);
+                    Intent whomToTrackPage = new Intent(this, typeof(NewWeAreTrackingActivity));
+                    whomToTrackPage.PutExtra("UniqueID", UniqueID);
+                    StartActivity(whomToTrackPage);
                     break;
                 case "My Location":
                     menuItem.SetChecked(!menuItem.IsChecked);

@@ -11,13 +11,13 @@ namespace Tracking
 {
     class WeAreTrackingMobileViewAdapter : BaseAdapter
     {
-        readonly NewWeAreTrackingActivity homePageActivity;
+        readonly NewWeAreTrackingActivity newWeAreTrackingActivity;
         List<WeAreTrackingMobileModels> weAreTrackingMobileListItem;
 
         public WeAreTrackingMobileViewAdapter(
-            NewWeAreTrackingActivity homePageActivity, List<WeAreTrackingMobileModels> weAreTrackingMobileListItem)
+            NewWeAreTrackingActivity newWeAreTrackingActivity, List<WeAreTrackingMobileModels> weAreTrackingMobileListItem)
         {
-            this.homePageActivity = homePageActivity;
+            this.newWeAreTrackingActivity = newWeAreTrackingActivity;
             this.weAreTrackingMobileListItem = weAreTrackingMobileListItem;
         }
         public override int Count
@@ -55,7 +55,7 @@ namespace Tracking
                 var txtbtn = view.FindViewById<TextView>(Resource.Id.txtbutton);
                 
 
-                view.Tag = new WeAreTrackedByViewHolder { ID = id, Name = name, Mobile = mobile, UserID = userid };
+                view.Tag = new WeAreTrackingMobileViewHolder { ID = id, Name = name, Mobile = mobile, UserID = userid };
 
                 userid.Visibility = ViewStates.Gone;
                 id.Visibility = ViewStates.Gone;
@@ -79,25 +79,25 @@ namespace Tracking
                 Name = weAreTrackingMobileListItem[position].FirstName + " " + weAreTrackingMobileListItem[position].LastName;
                 LINCALL.Click += (sender, e) =>
                 {
-                    homePageActivity.WeAreTrackingUser(SenderID, Name);
+                    newWeAreTrackingActivity.WeAreTrackingUser(SenderID, Name);
                 };
 
                 linearButtonSMS.Click += (sender, e) =>
                 {
-                    homePageActivity.WeAreTrackingUser(SenderID, Name);
+                    newWeAreTrackingActivity.WeAreTrackingUser(SenderID, Name);
                 };
 
                 linearButtonDelete.Click += (sender, e) =>
                 {
 
-                    AlertDialog.Builder alert = new AlertDialog.Builder(homePageActivity);
+                    AlertDialog.Builder alert = new AlertDialog.Builder(newWeAreTrackingActivity);
                     var builder = alert.Create();
                     builder.SetTitle("Location Tracking");
                     builder.SetMessage("Are You sure want to delete ?");
                     builder.SetButton("Yes", (c, ev) =>
                     {
                         builder.Hide();
-                        homePageActivity.WeAreTrackingUserDelete(SenderID);
+                        newWeAreTrackingActivity.WeAreTrackingUserDelete(SenderID);
                     });
                     builder.SetButton2("No", (c, ev) =>
                     {
@@ -107,7 +107,7 @@ namespace Tracking
                 };
             }
 
-            var holder = (WeAreTrackedByViewHolder)view.Tag;
+            var holder = (WeAreTrackingMobileViewHolder)view.Tag;
 
             holder.ID.Text = weAreTrackingMobileListItem[position].ID.ToString();
             holder.Name.Text = weAreTrackingMobileListItem[position].FirstName + " " + weAreTrackingMobileListItem[position].LastName;

@@ -85,7 +85,7 @@ namespace Tracking
 
             WeAreTrackedByTimer = new System.Timers.Timer();
             WeAreTrackedByTimer.Interval = 60000;
-            WeAreTrackedByTimer.Elapsed += WeAreTrackingTimer_Elapsed;
+            WeAreTrackedByTimer.Elapsed += WeAreTrackedByTimer_Elapsed;
             WeAreTrackedByTimer.Start();
             
             refreshbtn.Click += Refreshbtn_Click;
@@ -97,7 +97,7 @@ namespace Tracking
             WeTrackedByList();
         }
 
-        private void WeAreTrackingTimer_Elapsed(object sender, ElapsedEventArgs e)
+        private void WeAreTrackedByTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             RunOnUiThread(() =>
             {                
@@ -170,9 +170,9 @@ namespace Tracking
         private void BtnNotification_Click(object sender, EventArgs e)
         {
             FinishAffinity();
-            var WeAreTrackingActivity = new Intent(this, typeof(NewHomeActivity));
-            WeAreTrackingActivity.PutExtra("UniqueID", UniqueID);
-            StartActivity(WeAreTrackingActivity);
+            var NotificationActivityIntent = new Intent(this, typeof(NewHomeActivity));
+            NotificationActivityIntent.PutExtra("UniqueID", UniqueID);
+            StartActivity(NotificationActivityIntent);
         }
 
         public async void WeAreTrackedByUserDelete(string SenderID)

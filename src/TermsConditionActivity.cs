@@ -60,14 +60,14 @@ namespace Tracking
         public override void OnBackPressed()
         {
             FinishAffinity();
-            Intent intent3 = new Intent(this, typeof(HomePageActivity));
-            StartActivity(intent3);
+            Intent intent = new Intent(this, typeof(HomePageActivity));
+            StartActivity(intent);
         }
         private void BtnNotification_Click(object sender, EventArgs e)
         {
-            Intent intent3 = new Intent(this, typeof(NewHomeActivity));
-            intent3.PutExtra("UniqueID", UniqueID);
-            StartActivity(intent3);
+            Intent intent = new Intent(this, typeof(NewHomeActivity));
+            intent.PutExtra("UniqueID", UniqueID);
+            StartActivity(intent);
         }
         /// <summary>
         /// The market: link opens the store app. When no activity handles it, the web store page is
@@ -100,24 +100,24 @@ namespace Tracking
             string itemText = item.ToString();
             if (itemText == "Who Tracked Me")
             {
-                Intent intent3 = new Intent(this, typeof(WeTrackedByActivity));
-                intent3.PutExtra("UniqueID", UniqueID);
-                StartActivity(intent3);
+                Intent intent = new Intent(this, typeof(WeTrackedByActivity));
+                intent.PutExtra("UniqueID", UniqueID);
+                StartActivity(intent);
             }
             else if (itemText == "Whom To Track")
             {
-                Intent intent3 = new Intent(this, typeof(NewWeAreTrackingActivity));
-                intent3.PutExtra("UniqueID", UniqueID);
-                intent3.PutExtra("MobileNumber", UMobileNumber);
-                StartActivity(intent3);
+                Intent intent = new Intent(this, typeof(NewWeAreTrackingActivity));
+                intent.PutExtra("UniqueID", UniqueID);
+                intent.PutExtra("MobileNumber", UMobileNumber);
+                StartActivity(intent);
             }
             else if (itemText == "My Location")
             {
-                Intent intent3 = new Intent(this, typeof(WeAreTrackingActivity));
-                intent3.PutExtra("UniqueID", UniqueID);
-                intent3.PutExtra("MobileNumber", UMobileNumber);
-                intent3.PutExtra("Self", "Self");
-                StartActivity(intent3);
+                Intent intent = new Intent(this, typeof(WeAreTrackingActivity));
+                intent.PutExtra("UniqueID", UniqueID);
+                intent.PutExtra("MobileNumber", UMobileNumber);
+                intent.PutExtra("Self", "Self");
+                StartActivity(intent);
             }
             else if (itemText == "Buy Package")
             {
@@ -128,8 +128,8 @@ namespace Tracking
             }
             else if (itemText == "Home")
             {
-                Intent intent3 = new Intent(this, typeof(HomePageActivity));
-                StartActivity(intent3);
+                Intent intent = new Intent(this, typeof(HomePageActivity));
+                StartActivity(intent);
             }
             else if (itemText == "Share App")
             {
@@ -144,8 +144,8 @@ namespace Tracking
             }
             else if (itemText == "Contact Us")
             {
-                Intent intent3 = new Intent(this, typeof(ContactUsActivity));
-                StartActivity(intent3);
+                Intent intent = new Intent(this, typeof(ContactUsActivity));
+                StartActivity(intent);
             }
             else if (itemText == "Rate App")
             {
@@ -173,8 +173,8 @@ namespace Tracking
                 conn0001.DropTable<Resources.Models.LoginModels>();
                 conn0001.DropTable<Resources.Models.MobileTrackingModels>();
                 conn0001.Dispose();
-                Intent intent3 = new Intent(this, typeof(MainActivity));
-                StartActivity(intent3);
+                Intent intent = new Intent(this, typeof(MainActivity));
+                StartActivity(intent);
             }
             else
             {

@@ -361,9 +361,9 @@ namespace Tracking
                 menuItem.SetChecked(!menuItem.IsChecked);
                 drawerLayout.CloseDrawers();
                 FinishAffinity();
-                var folderPath3 = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
-                var path3 = System.IO.Path.Combine(folderPath3, "cart1.db3");
-                var conn = new SQLiteConnection(path3, true);
+                var folderPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData);
+                var path = System.IO.Path.Combine(folderPath, "cart1.db3");
+                var conn = new SQLiteConnection(path, true);
                 conn.DropTable<LoginModels>();
                 conn.DropTable<LoginModels>();
                 conn.DropTable<MobileTrackingModels>();

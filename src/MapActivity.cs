@@ -236,8 +236,7 @@ namespace Tracking
                 LocationUpdateTimer.Stop();
 
                 Intent i = new Intent(this, typeof(HomePageActivity));
-                // The extra's key and value are the same tag; HomePageActivity uses it to decide
-                // which section to open.
+                // The extra's key and value are the same tag; HomePageActivity does not read it.
                 i.PutExtra("WTM", "WTM");
                 StartActivity(i);
                 menuItem.SetChecked(!menuItem.IsChecked);

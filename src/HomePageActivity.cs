@@ -473,15 +473,6 @@ namespace Tracking
             {
                 foreach (var item in logins)
                 {
-                    LoginModels p = new LoginModels()
-                    {
-                        ID = item.ID,
-                        UserID = item.UserID,
-                        FirstName = item.FirstName,
-                        LastName = item.LastName,
-                        Mobile = item.Mobile,
-                        Password = item.Password
-                    };
                     UniqueID = item.UserID;
                     UFirstName = item.FirstName;
                     ULastName = item.LastName;

@@ -624,16 +624,8 @@ namespace Tracking
 
         public override View GetView(int position, View convertView, ViewGroup parent)
         {
-            string MsgMode = "";
-            string MsgID = "";
-            string NoValue = "";
-
             string NotificationUserID = notificationList[position].SenderID;
             var SenderMobile = notificationList[position].Mobile;
-            MsgMode = notificationList[position].MessageMode;
-            MsgID = notificationList[position].MessageID;
-
-            NoValue = notificationList[position].IsRead;
 
             string SenderName1 = notificationList[position].Name;
 
@@ -651,8 +643,6 @@ namespace Tracking
                 view.Tag = new NotificationViewHolder() { SenderID = SenderID, SenderName = SenderName, SenderMobile = SenderMobile1 };
                 YesNo.Visibility = ViewStates.Gone;
                 SenderID.Visibility = ViewStates.Gone;
-
-                string SenderMobile2 = notificationList[position].Mobile;
 
                 // Configure Click Event
                 Accept.Click += delegate

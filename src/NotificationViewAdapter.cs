@@ -43,7 +43,6 @@ namespace Tracking
             View view = null;
             string sidd = notificationList[position].SenderID;
             string MessageMode = notificationList[position].MessageMode;
-            string MessageID = notificationList[position].MessageID;
             string sMobile = notificationList[position].Mobile;
             string sIsRead = notificationList[position].IsRead;
             if (view == null)
